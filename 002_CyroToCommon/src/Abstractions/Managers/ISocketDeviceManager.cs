@@ -1,0 +1,13 @@
+using System;
+using System.Threading.Tasks;
+using CyroTo.Models;
+
+namespace CyroTo.Abstractions
+{
+    public interface ISocketDeviceManager
+    {
+        Task<byte[]> SendWaitRecv(byte[] buf, int bufIndex, int bugLength, string devId, TimeSpan timeout);
+
+        void AddNewConnector(DiscoveredDevice device);
+    }
+}
