@@ -68,11 +68,24 @@ namespace EthernetTool.Communication
                 foreach (UnicastIPAddressInformation ip in adapterProperties.UnicastAddresses)
                 {
                     if (ip.Address.AddressFamily != AddressFamily.InterNetwork ||
-                        ip.DuplicateAddressDetectionState != DuplicateAddressDetectionState.Preferred)
+                        !IsPreferred(ip))
                         continue;
 
                     yield return (adapter, ip);
                 }
+            }
+        }
+
+        // Mono does not implement DuplicateAddressDetectionState: take it as Preferred there
+        private static bool IsPreferred(UnicastIPAddressInformation ip)
+        {
+            try
+            {
+                return ip.DuplicateAddressDetectionState == DuplicateAddressDetectionState.Preferred;
+            }
+            catch (NotImplementedException)
+            {
+                return true;
             }
         }
     }

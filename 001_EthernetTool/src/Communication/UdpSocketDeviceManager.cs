@@ -1,5 +1,6 @@
 using EthernetTool.Commn;
 using EthernetTool.Models;
+using CyroTo.Utils;
 using System;
 using System.Buffers;
 using System.Net;
@@ -32,7 +33,7 @@ namespace EthernetTool.Communication
         // solve the datagram length is too long or send data too fast
         private byte[] sendBuf = ArrayPool<byte>.Shared.Rent(1024);
 
-        public async Task<byte[]> SendWaitRecv(byte[] buf, TimeSpan timeout, uint repeatTimes)
+        public async Task<byte[]> SendWaitRecv(byte[] buf, TimeSpan timeout, uint repeatTimes = 0)
         {
             int times = 0;
 
@@ -110,7 +111,7 @@ namespace EthernetTool.Communication
         private CancellationTokenSource cts;
         private Task recvTask;
         private Socket socket;
-        public static IPAddress BindIP;
+        public IPAddress BindIP;
         #region Event
 
         public delegate void UdpRecvEventHandler(object sender, UdpRecvEventArgs e);
@@ -125,7 +126,7 @@ namespace EthernetTool.Communication
             this.socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
             this.socket.Bind(new IPEndPoint(bindIP, bindPort));
 
-            Connector.BindIP = bindIP;
+            this.BindIP = bindIP;
             this.cts = new CancellationTokenSource();
             recvTask = RecvLoop();
         }

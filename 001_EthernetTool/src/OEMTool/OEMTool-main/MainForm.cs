@@ -25,7 +25,6 @@ using System.Linq.Expressions;
 using CefSharp.WinForms;
 using CefSharp;
 using EthernetTool.cefSharp;
-using CefSharp.Internals;
 using EthernetTool.cefSharp.EventArgs;
 using System.Collections.Concurrent;
 using CyroTo.Utils;

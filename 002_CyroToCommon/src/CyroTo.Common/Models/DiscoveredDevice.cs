@@ -20,7 +20,7 @@ namespace CyroTo.Models
             string washedMac;
             if (TextUtil.TryWashingMacString(mac, out washedMac))
             {
-                this.mac = PhysicalAddress.Parse(washedMac);
+                this.mac = PhysicalAddress.Parse(washedMac.ToUpperInvariant());
             }
             else
             {

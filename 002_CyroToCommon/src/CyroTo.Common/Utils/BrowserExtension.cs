@@ -5,7 +5,7 @@ namespace CyroTo.Utils
 {
     public static class BrowserExtension
     {
-        public static void OpenBrowser(string url)
+        public static void OpenBrowser(this string url)
         {
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {

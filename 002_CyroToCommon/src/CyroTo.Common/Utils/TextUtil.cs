@@ -62,7 +62,7 @@ namespace CyroTo.Utils
                 {
                     if ((hex[i] <= '9' && hex[i] >= '0')
                         || (hex[i] <= 'F' && hex[i] >= 'A')
-                        || (hex[i] <= 'a' && hex[i] >= 'f'))
+                        || (hex[i] >= 'a' && hex[i] <= 'f'))
                     {
                         memoryOwner.Memory.Span[quit++] = hex[i];
                     }

@@ -59,7 +59,7 @@ namespace CyroTo.Models.ATCommands
             {
                 cmd.Append('\r');
             }
-            if (NeedCR)
+            if (NeedLF)
             {
                 cmd.Append('\n');
             }

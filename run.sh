@@ -1,0 +1,100 @@
+#!/usr/bin/env bash
+# Starts EthernetTool (./run.sh start) or runs all tests (./run.sh test) on a private LAN of
+# network namespaces, so that the program's broadcasts never reach the machine's own interfaces:
+#   et-app  198.51.100.10  the program (or the tests)
+#   et-dev1 198.51.100.20  device stand-in answering the old binary search
+#   et-dev2 198.51.100.21  device stand-in answering the JSON search
+# joined by a bridge in et-lan. Needs root (ip netns), mono, Xvfb and the .NET SDK.
+set -euo pipefail
+cd "$(dirname "$0")"
+ROOT=$PWD
+RUN=$ROOT/run
+MODE=${1:-start}
+PIDS=()
+
+lan_down() {
+    for ns in et-app et-dev1 et-dev2 et-lan; do
+        ip netns del "$ns" 2>/dev/null || true
+    done
+    rm -rf /etc/netns/et-app
+}
+
+lan_up() {
+    lan_down
+    ip netns add et-lan
+    ip -n et-lan link add br0 type bridge
+    ip -n et-lan link set br0 up
+    local i=0 spec ns ip
+    for spec in "et-app 198.51.100.10" "et-dev1 198.51.100.20" "et-dev2 198.51.100.21"; do
+        read -r ns ip <<< "$spec"
+        i=$((i + 1))
+        ip netns add "$ns"
+        ip -n et-lan link add "b$i" type veth peer name eth0 netns "$ns"
+        ip -n et-lan link set "b$i" master br0 up
+        ip -n "$ns" link set lo up
+        ip -n "$ns" addr add "$ip/24" dev eth0
+        ip -n "$ns" link set eth0 up
+        ip -n "$ns" route add default dev eth0
+    done
+    # Dns.GetHostAddresses(Dns.GetHostName()) answers the program's LAN address
+    mkdir -p /etc/netns/et-app
+    printf '127.0.0.1 localhost\n198.51.100.10 %s\n' "$(hostname)" > /etc/netns/et-app/hosts
+}
+
+devices_up() {
+    local device="dotnet $ROOT/stubs/Device/bin/Debug/net10.0/Device.dll"
+    mkdir -p "$RUN"
+    ip netns exec et-dev1 $device --ip 198.51.100.20 --mac 02:00:5E:10:00:20 --name ETH-OLD --search binary \
+        --out "$RUN/dev1" > "$RUN/dev1.log" 2>&1 &
+    PIDS+=($!)
+    ip netns exec et-dev2 $device --ip 198.51.100.21 --mac 02:00:5E:10:00:21 --name ETH-JSON --search json \
+        --out "$RUN/dev2" > "$RUN/dev2.log" 2>&1 &
+    PIDS+=($!)
+    sleep 2
+}
+
+display_up() {
+    if [ -z "${DISPLAY:-}" ]; then
+        export DISPLAY=:99
+        Xvfb :99 -screen 0 1400x900x24 > /dev/null 2>&1 &
+        PIDS+=($!)
+        sleep 1
+    fi
+}
+
+cleanup() {
+    for pid in "${PIDS[@]}"; do
+        kill "$pid" 2>/dev/null || true
+    done
+    lan_down
+}
+trap cleanup EXIT
+
+case "$MODE" in
+    start)
+        dotnet build 001_EthernetTool/EthernetTool.csproj
+        dotnet build stubs/Device/Device.csproj
+        lan_up
+        devices_up
+        display_up
+        cd 001_EthernetTool/bin/Debug/net48
+        ip netns exec et-app env DISPLAY="$DISPLAY" mono EthernetTool.exe
+        ;;
+    test)
+        dotnet build tests/CyroTo.Common.Tests/CyroTo.Common.Tests.csproj
+        dotnet build tests/EthernetTool.Tests/EthernetTool.Tests.csproj
+        dotnet build stubs/Device/Device.csproj
+        packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
+        mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+            tests/CyroTo.Common.Tests/bin/Debug/net48/CyroTo.Common.Tests.dll
+        lan_up
+        devices_up
+        display_up
+        cd tests/EthernetTool.Tests/bin/Debug/net48
+        ip netns exec et-app env DISPLAY="$DISPLAY" mono xunit.console.exe EthernetTool.Tests.dll
+        ;;
+    *)
+        echo "usage: $0 start|test" >&2
+        exit 2
+        ;;
+esac
