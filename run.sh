@@ -5,49 +5,51 @@
 #   et-dev1 198.51.100.20  device stand-in answering the old binary search
 #   et-dev2 198.51.100.21  device stand-in answering the JSON search
 # joined by a bridge in et-lan. Needs root (ip netns), mono, Xvfb and the .NET SDK.
+# ET_NS=<prefix> gives the namespaces another prefix than et, so that two LANs can stand side by side.
 set -euo pipefail
 cd "$(dirname "$0")"
 ROOT=$PWD
-RUN=$ROOT/run
+NS=${ET_NS:-et}
+RUN=$ROOT/run/$NS
 MODE=${1:-start}
 PIDS=()
 
 lan_down() {
-    for ns in et-app et-dev1 et-dev2 et-lan; do
+    for ns in $NS-app $NS-dev1 $NS-dev2 $NS-lan; do
         ip netns del "$ns" 2>/dev/null || true
     done
-    rm -rf /etc/netns/et-app
+    rm -rf /etc/netns/$NS-app
 }
 
 lan_up() {
     lan_down
-    ip netns add et-lan
-    ip -n et-lan link add br0 type bridge
-    ip -n et-lan link set br0 up
+    ip netns add $NS-lan
+    ip -n $NS-lan link add br0 type bridge
+    ip -n $NS-lan link set br0 up
     local i=0 spec ns ip
-    for spec in "et-app 198.51.100.10" "et-dev1 198.51.100.20" "et-dev2 198.51.100.21"; do
+    for spec in "$NS-app 198.51.100.10" "$NS-dev1 198.51.100.20" "$NS-dev2 198.51.100.21"; do
         read -r ns ip <<< "$spec"
         i=$((i + 1))
         ip netns add "$ns"
-        ip -n et-lan link add "b$i" type veth peer name eth0 netns "$ns"
-        ip -n et-lan link set "b$i" master br0 up
+        ip -n $NS-lan link add "b$i" type veth peer name eth0 netns "$ns"
+        ip -n $NS-lan link set "b$i" master br0 up
         ip -n "$ns" link set lo up
         ip -n "$ns" addr add "$ip/24" dev eth0
         ip -n "$ns" link set eth0 up
         ip -n "$ns" route add default dev eth0
     done
     # Dns.GetHostAddresses(Dns.GetHostName()) answers the program's LAN address
-    mkdir -p /etc/netns/et-app
-    printf '127.0.0.1 localhost\n198.51.100.10 %s\n' "$(hostname)" > /etc/netns/et-app/hosts
+    mkdir -p /etc/netns/$NS-app
+    printf '127.0.0.1 localhost\n198.51.100.10 %s\n' "$(hostname)" > /etc/netns/$NS-app/hosts
 }
 
 devices_up() {
     local device="dotnet $ROOT/stubs/Device/bin/Debug/net10.0/Device.dll"
     mkdir -p "$RUN"
-    ip netns exec et-dev1 $device --ip 198.51.100.20 --mac 02:00:5E:10:00:20 --name ETH-OLD --search binary \
+    ip netns exec $NS-dev1 $device --ip 198.51.100.20 --mac 02:00:5E:10:00:20 --name ETH-OLD --search binary \
         --out "$RUN/dev1" > "$RUN/dev1.log" 2>&1 &
     PIDS+=($!)
-    ip netns exec et-dev2 $device --ip 198.51.100.21 --mac 02:00:5E:10:00:21 --name ETH-JSON --search json \
+    ip netns exec $NS-dev2 $device --ip 198.51.100.21 --mac 02:00:5E:10:00:21 --name ETH-JSON --search json \
         --out "$RUN/dev2" > "$RUN/dev2.log" 2>&1 &
     PIDS+=($!)
     sleep 2
@@ -78,7 +80,7 @@ case "$MODE" in
         devices_up
         display_up
         cd 001_EthernetTool/bin/Debug/net48
-        ip netns exec et-app env DISPLAY="$DISPLAY" mono EthernetTool.exe
+        ip netns exec $NS-app env DISPLAY="$DISPLAY" mono EthernetTool.exe
         ;;
     test)
         dotnet build tests/CyroTo.Common.Tests/CyroTo.Common.Tests.csproj
@@ -90,8 +92,10 @@ case "$MODE" in
         lan_up
         devices_up
         display_up
-        cd tests/EthernetTool.Tests/bin/Debug/net48
-        ip netns exec et-app env DISPLAY="$DISPLAY" mono xunit.console.exe EthernetTool.Tests.dll
+        # the program keeps config/ and language/ in the folder it starts in: a fresh one for each run
+        tests=$ROOT/tests/EthernetTool.Tests/bin/Debug/net48
+        rm -rf "$RUN/work" && mkdir -p "$RUN/work" && cd "$RUN/work"
+        ip netns exec $NS-app env DISPLAY="$DISPLAY" mono "$tests/xunit.console.exe" "$tests/EthernetTool.Tests.dll"
         ;;
     *)
         echo "usage: $0 start|test" >&2

@@ -43,8 +43,12 @@ namespace EthernetTool.Tests
                 program.Start();
                 var window = program.WaitWindow("EthernetTool V1.3.4");
                 var temp = Directory.CreateDirectory(Path.Combine(program.Folder, "temp")).FullName;
-                program.Click(window, 30, 14);
-                program.Click(window, 64, 117);
+                Ui.Pump(() => File.Exists(Path.Combine(program.Folder, "fs_gzip.py")), 30000);
+                for (int i = 0; i < 3 && !program.WaitForExit(3000); i++)
+                {
+                    program.Click(window, 30, 14);
+                    program.Click(window, 64, 117);
+                }
                 Assert.True(program.WaitForExit(10000));
                 Assert.False(Directory.Exists(temp));
             }

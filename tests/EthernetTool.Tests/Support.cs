@@ -19,14 +19,6 @@ namespace EthernetTool.Tests
     {
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
-        /// <summary>The program works in the current directory (config/, language/): one fresh folder for the whole run.</summary>
-        static Ui()
-        {
-            var dir = Path.Combine(Path.GetTempPath(), "et-tests-" + Process.GetCurrentProcess().Id);
-            Directory.CreateDirectory(dir);
-            Directory.SetCurrentDirectory(dir);
-        }
-
         public static T Get<T>(object target, string name)
         {
             var type = target as Type ?? target.GetType();
