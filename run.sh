@@ -4,6 +4,8 @@
 #   et-app  198.51.100.10  the program (or the tests)
 #   et-dev1 198.51.100.20  device stand-in answering the old binary search
 #   et-dev2 198.51.100.21  device stand-in answering the JSON search
+#   et-dev3 192.0.2.22     device stand-in in another subnet (JSON search): the program reaches its
+#                          web page through a temporary address in 192.0.2.0/24 (AdaptersHelper)
 # joined by a bridge in et-lan. Needs root (ip netns), mono, Xvfb and the .NET SDK.
 # ET_NS=<prefix> gives the namespaces another prefix than et, so that two LANs can stand side by side.
 set -euo pipefail
@@ -15,7 +17,7 @@ MODE=${1:-start}
 PIDS=()
 
 lan_down() {
-    for ns in $NS-app $NS-dev1 $NS-dev2 $NS-lan; do
+    for ns in $NS-app $NS-dev1 $NS-dev2 $NS-dev3 $NS-lan; do
         ip netns del "$ns" 2>/dev/null || true
     done
     rm -rf /etc/netns/$NS-app
@@ -27,7 +29,7 @@ lan_up() {
     ip -n $NS-lan link add br0 type bridge
     ip -n $NS-lan link set br0 up
     local i=0 spec ns ip
-    for spec in "$NS-app 198.51.100.10" "$NS-dev1 198.51.100.20" "$NS-dev2 198.51.100.21"; do
+    for spec in "$NS-app 198.51.100.10" "$NS-dev1 198.51.100.20" "$NS-dev2 198.51.100.21" "$NS-dev3 192.0.2.22"; do
         read -r ns ip <<< "$spec"
         i=$((i + 1))
         ip netns add "$ns"
@@ -41,6 +43,8 @@ lan_up() {
     # Dns.GetHostAddresses(Dns.GetHostName()) answers the program's LAN address
     mkdir -p /etc/netns/$NS-app
     printf '127.0.0.1 localhost\n198.51.100.10 %s\n' "$(hostname)" > /etc/netns/$NS-app/hosts
+    # no name server on this LAN: `arp -a` (AdaptersHelper.GetARPResult) fails its reverse lookups at once, not after seconds
+    printf 'nameserver 127.0.0.1\n' > /etc/netns/$NS-app/resolv.conf
 }
 
 devices_up() {
@@ -51,6 +55,9 @@ devices_up() {
     PIDS+=($!)
     ip netns exec $NS-dev2 $device --ip 198.51.100.21 --mac 02:00:5E:10:00:21 --name ETH-JSON --search json \
         --out "$RUN/dev2" > "$RUN/dev2.log" 2>&1 &
+    PIDS+=($!)
+    ip netns exec $NS-dev3 $device --ip 192.0.2.22 --gateway 192.0.2.1 --mac 02:00:5E:10:00:22 --name ETH-SUBNET \
+        --search json --out "$RUN/dev3" > "$RUN/dev3.log" 2>&1 &
     PIDS+=($!)
     sleep 2
 }
