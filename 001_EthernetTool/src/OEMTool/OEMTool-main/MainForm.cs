@@ -515,10 +515,7 @@ namespace EthernetTool
             {
                 url = "http://" + url;
             }
-            Process process = new Process();
-            process.StartInfo = new ProcessStartInfo(url) { UseShellExecute = true };
-
-            process.Start();
+            url.OpenBrowser();
         }
 
         private void judgeBrowserip(int flag)
