@@ -14,8 +14,9 @@ namespace CefSharp.WinForms
 {
     /// <summary>
     /// Loads a URL off the UI thread, answers HTTP basic auth through RequestHandler, shows the
-    /// page's text, hands inline-script alert()/confirm() to JsDialogHandler and attachments to
-    /// DownloadHandler. Load events are raised on the loading thread, dialogs on the UI thread.
+    /// page's text (a double click on a link's line follows it), hands inline-script alert()/confirm()
+    /// to JsDialogHandler and attachments to DownloadHandler. Load events are raised on the loading
+    /// thread, dialogs on the UI thread.
     /// </summary>
     public class ChromiumWebBrowser : Control, IWebBrowser
     {
@@ -23,6 +24,7 @@ namespace CefSharp.WinForms
         private readonly Browser browser;
         private string address;
         private volatile string source = "";
+        private volatile Dictionary<string, string> links = new Dictionary<string, string>(); // link text -> href
         private int loadId;
         private volatile bool closed;
 
@@ -31,6 +33,7 @@ namespace CefSharp.WinForms
             this.address = address;
             browser = new Browser(this);
             Controls.Add(view);
+            view.MouseDoubleClick += (s, e) => FollowLink();
         }
 
         public IRequestHandler RequestHandler { get; set; }
@@ -122,6 +125,7 @@ namespace CefSharp.WinForms
             }
             if (id != Volatile.Read(ref loadId) || closed) return; // a newer Load() took over
             source = html;
+            links = Links(frameUrl, html);
             FrameLoadStart?.Invoke(this, new FrameLoadStartEventArgs(frameUrl));
             OnUi(() => view.Text = ToText(html));
             ShowScriptDialogs(frameUrl, html);
@@ -201,6 +205,22 @@ namespace CefSharp.WinForms
                         handler.OnJSDialog(this, browser, url, type, text, "", new JsDialogCallback(), ref suppressMessage);
                     });
                 }
+        }
+
+        /// <summary>The page's links, by their text as shown.</summary>
+        private static Dictionary<string, string> Links(string url, string html)
+        {
+            var found = new Dictionary<string, string>();
+            foreach (Match a in Regex.Matches(html, @"<a\b[^>]*\bhref\s*=\s*[""']([^""']*)[""'][^>]*>(.*?)</a\s*>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+                found[ToText(a.Groups[2].Value)] = new Uri(new Uri(url), WebUtility.HtmlDecode(a.Groups[1].Value)).AbsoluteUri;
+            return found;
+        }
+
+        /// <summary>A double click on a link's line follows it, as a click on the link does in a browser.</summary>
+        private void FollowLink()
+        {
+            int line = view.Text.Substring(0, view.SelectionStart).Split('\n').Length - 1; // Mono's GetLineFromCharIndex counts from 1
+            if (line < view.Lines.Length && links.TryGetValue(view.Lines[line], out var href)) Load(href);
         }
 
         /// <summary>The page's text: scripts and styles dropped, tags stripped, entities decoded.</summary>
