@@ -99,10 +99,11 @@ case "$MODE" in
         lan_up
         devices_up
         display_up
-        # the program keeps config/ and language/ in the folder it starts in: a fresh one for each run
+        # the program keeps config/ and language/ in the folder it starts in, and xunit works in the tests' folder:
+        # a fresh copy of it for each run; no shadow copy, so that Mono finds libiphlpapi.so beside EthernetTool.exe
         tests=$ROOT/tests/EthernetTool.Tests/bin/Debug/net48
-        rm -rf "$RUN/work" && mkdir -p "$RUN/work" && cd "$RUN/work"
-        ip netns exec $NS-app env DISPLAY="$DISPLAY" mono "$tests/xunit.console.exe" "$tests/EthernetTool.Tests.dll"
+        rm -rf "$RUN/work" && mkdir -p "$RUN/work" && cp "$tests"/*.{dll,exe,config,so} "$RUN/work" && cd "$RUN/work"
+        ip netns exec $NS-app env DISPLAY="$DISPLAY" mono xunit.console.exe EthernetTool.Tests.dll -noshadow
         ;;
     *)
         echo "usage: $0 start|test" >&2
