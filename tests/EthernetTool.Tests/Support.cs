@@ -110,7 +110,7 @@ namespace EthernetTool.Tests
             foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
             {
                 var name = Path.GetFileName(file);
-                if ((name.EndsWith(".dll") || name.StartsWith("EthernetTool.exe")) && !name.StartsWith("xunit") && !name.StartsWith("EthernetTool.Tests"))
+                if ((name.EndsWith(".dll") || name.EndsWith(".so") || name.StartsWith("EthernetTool.exe")) && !name.StartsWith("xunit") && !name.StartsWith("EthernetTool.Tests"))
                 {
                     File.Copy(file, Path.Combine(Folder, name));
                 }
