@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -88,11 +87,7 @@ namespace EthernetTool.Tests
         [Fact]
         public void AdPictureOpensTheVendorPageInTheSystemBrowser()
         {
-            var opened = Path.GetFullPath("opened.txt");
-            var bin = Directory.CreateDirectory(Path.GetFullPath("fakebin")).FullName;
-            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" >> " + opened + "\n");
-            Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
-            Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+            var opened = Ui.FakeXdgOpen("opened");
             MainForm.zhFlag = true;
             var form = Ui.StartMainForm();
             Ui.Call(Ui.Get<PictureBox>(form, "img_ad"), "OnClick", EventArgs.Empty);

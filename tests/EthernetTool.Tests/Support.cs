@@ -46,6 +46,17 @@ namespace EthernetTool.Tests
             return true;
         }
 
+        /// <summary>Puts a fake xdg-open first on PATH; it appends its argument to the file whose path this returns.</summary>
+        public static string FakeXdgOpen(string name)
+        {
+            var opened = Path.GetFullPath(name + ".txt");
+            var bin = Directory.CreateDirectory(Path.GetFullPath(name + "-bin")).FullName;
+            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" >> " + opened + "\n");
+            Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+            return opened;
+        }
+
         /// <summary>A shown main window, as Program.Main starts it.</summary>
         public static MainForm StartMainForm()
         {

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -95,11 +94,7 @@ namespace EthernetTool.Tests
         [Fact]
         public void ContextMenuOpensThePageInTheSystemBrowser()
         {
-            var opened = Path.GetFullPath("browser.txt");
-            var bin = Directory.CreateDirectory(Path.GetFullPath("browserbin")).FullName;
-            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" >> " + opened + "\n");
-            Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
-            Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+            var opened = Ui.FakeXdgOpen("browser");
             var form = Ui.StartMainForm();
             SearchAndClick(form, "198.51.100.20");
             using (new Dialogs(f => f.DialogResult = DialogResult.Cancel))
