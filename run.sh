@@ -4,8 +4,8 @@
 #   et-app  198.51.100.10  the program (or the tests)
 #   et-dev1 198.51.100.20  device stand-in answering the old binary search
 #   et-dev2 198.51.100.21  device stand-in answering the JSON search
-#   et-dev3 192.0.2.22     device stand-in in another subnet (JSON search): the program reaches its
-#                          web page through a temporary address in 192.0.2.0/24 (AdaptersHelper)
+#   et-dev3 198.51.100.200 device stand-in in another subnet, 198.51.100.128/25 (JSON search): the
+#                          program reaches its web page through a temporary address (AdaptersHelper)
 # joined by a bridge in et-lan. Needs root (ip netns), mono, Xvfb and the .NET SDK.
 # ET_NS=<prefix> gives the namespaces another prefix than et, so that two LANs can stand side by side.
 set -euo pipefail
@@ -29,20 +29,22 @@ lan_up() {
     ip -n $NS-lan link add br0 type bridge
     ip -n $NS-lan link set br0 up
     local i=0 spec ns ip
-    for spec in "$NS-app 198.51.100.10" "$NS-dev1 198.51.100.20" "$NS-dev2 198.51.100.21" "$NS-dev3 192.0.2.22"; do
+    for spec in "$NS-app 198.51.100.10/24" "$NS-dev1 198.51.100.20/24" "$NS-dev2 198.51.100.21/24" "$NS-dev3 198.51.100.200/25"; do
         read -r ns ip <<< "$spec"
         i=$((i + 1))
         ip netns add "$ns"
         ip -n $NS-lan link add "b$i" type veth peer name eth0 netns "$ns"
         ip -n $NS-lan link set "b$i" master br0 up
         ip -n "$ns" link set lo up
-        ip -n "$ns" addr add "$ip/24" dev eth0
+        ip -n "$ns" addr add "$ip" dev eth0
         ip -n "$ns" link set eth0 up
         ip -n "$ns" route add default dev eth0
     done
     # Dns.GetHostAddresses(Dns.GetHostName()) answers the program's LAN address
     mkdir -p /etc/netns/$NS-app
     printf '127.0.0.1 localhost\n198.51.100.10 %s\n' "$(hostname)" > /etc/netns/$NS-app/hosts
+    # `arp -a` lists the program's own address, as on Windows, so a temporary address never takes it
+    ip -n $NS-app neigh replace 198.51.100.10 lladdr 02:00:5e:10:00:10 dev eth0 nud permanent
     # no name server on this LAN: `arp -a` (AdaptersHelper.GetARPResult) fails its reverse lookups at once, not after seconds
     printf 'nameserver 127.0.0.1\n' > /etc/netns/$NS-app/resolv.conf
 }
@@ -56,7 +58,7 @@ devices_up() {
     ip netns exec $NS-dev2 $device --ip 198.51.100.21 --mac 02:00:5E:10:00:21 --name ETH-JSON --search json \
         --out "$RUN/dev2" > "$RUN/dev2.log" 2>&1 &
     PIDS+=($!)
-    ip netns exec $NS-dev3 $device --ip 192.0.2.22 --gateway 192.0.2.1 --mac 02:00:5E:10:00:22 --name ETH-SUBNET \
+    ip netns exec $NS-dev3 $device --ip 198.51.100.200 --mask 255.255.255.128 --gateway 198.51.100.129 --mac 02:00:5E:10:00:22 --name ETH-SUBNET \
         --search json --out "$RUN/dev3" > "$RUN/dev3.log" 2>&1 &
     PIDS+=($!)
     sleep 2

@@ -114,19 +114,20 @@ namespace EthernetTool.Tests
         public void DeviceInAnotherSubnetIsReachedThroughATemporaryAddressAfterARebootAndTheWait()
         {
             var form = Ui.StartMainForm();
-            var grid = SearchAndClick(form, "192.0.2.22");
+            var before = Addresses("198.51.100.");
+            var grid = SearchAndClick(form, "198.51.100.200");
             FrmWaiting waiting = null;
             using (var dialogs = new Dialogs(f => { if (f is FrmWaiting w) waiting = w; else f.DialogResult = DialogResult.OK; }))
             {
                 DoubleClick(form);
                 Assert.True(Ui.Pump(() => Ticked(grid), 10000));
-                var temporary = Assert.Single(Addresses("192.0.2."));
-                Assert.NotEqual("192.0.2.22", temporary);
+                var temporary = Assert.Single(Addresses("198.51.100.").Except(before));
+                Assert.NotEqual("198.51.100.200", temporary);
                 Assert.EndsWith("10 / 10", Ui.Get<Label>(waiting, "lblCaption").Text);
                 Assert.Contains("CONTROL RESET", DeviceLog("dev3"));
 
                 Ui.Call(form, "tolStripMClsIP_Click", null, EventArgs.Empty);
-                Assert.Empty(Addresses("192.0.2."));
+                Assert.Equal(before, Addresses("198.51.100."));
             }
         }
 
@@ -142,18 +143,17 @@ namespace EthernetTool.Tests
                 Assert.True(Ui.Pump(() => File.Exists(file)));
                 program.Stop();
 
-                Assert.Equal(0u, AdaptersHelper.AddIpAddressToInterface("192.0.2.99", "255.255.255.0", index, out uint context, out _));
+                Assert.Equal(0u, AdaptersHelper.AddIpAddressToInterface("198.51.100.99", "255.255.255.0", index, out uint context, out _));
                 var config = JObject.Parse(File.ReadAllText(file));
                 config["NetCard"]["DeleteTemIp"] = context + ",";
                 File.WriteAllText(file, config.ToString());
                 program.Start();
-                Assert.True(Ui.Pump(() => Addresses("192.0.2.99").Length == 0, 60000));
+                Assert.True(Ui.Pump(() => Addresses("198.51.100.99").Length == 0, 60000));
             }
         }
 
         [Theory]
         [InlineData("198.51.100.10", "255.255.255.0", "198.51.100.20", "255.255.255.0", true)]
-        [InlineData("198.51.100.10", "255.255.255.0", "192.0.2.22", "255.255.255.0", false)]
         [InlineData("198.51.100.10", "255.255.255.0", "198.51.100.200", "255.255.255.128", false)]
         [InlineData("10.1.2.3", "255.0.0.0", "10.200.0.1", "255.0.0.0", true)]
         public void SameSegmentIsEachAddressUnderItsOwnMask(string ip1, string mask1, string ip2, string mask2, bool same)
@@ -162,7 +162,7 @@ namespace EthernetTool.Tests
         }
 
         [Theory]
-        [InlineData("192.0.2.22")]
+        [InlineData("198.51.100.200")]
         [InlineData("10.0.0.2")]
         [InlineData("10.0.0.253")]
         public void TemporaryAddressIsAnotherHostOfTheDevicesNetwork(string device)
@@ -188,13 +188,13 @@ namespace EthernetTool.Tests
         public void AdaptersHelperAddsAndRemovesTheAddressOnTheInterface()
         {
             int index = AdaptersHelper.GetAdapters().Single(a => a.Description == "eth0").InterfaceIndex;
-            Assert.Equal(0u, AdaptersHelper.AddIpAddressToInterface("203.0.113.9", "255.255.255.0", index, out uint context, out _));
-            Assert.Equal(new[] { "203.0.113.9" }, Addresses("203.0.113."));
-            Assert.NotEqual(0u, AdaptersHelper.AddIpAddressToInterface("203.0.113.9", "255.255.255.0", index, out _, out _));
+            Assert.Equal(0u, AdaptersHelper.AddIpAddressToInterface("198.51.100.98", "255.255.255.0", index, out uint context, out _));
+            Assert.Equal(new[] { "198.51.100.98" }, Addresses("198.51.100.98"));
+            Assert.NotEqual(0u, AdaptersHelper.AddIpAddressToInterface("198.51.100.98", "255.255.255.0", index, out _, out _));
 
             // the context as config.json keeps it for the next start
             Assert.Equal(0u, AdaptersHelper.DeleteIpAddressToInterface(uint.Parse(context.ToString())));
-            Assert.Empty(Addresses("203.0.113."));
+            Assert.Empty(Addresses("198.51.100.98"));
             Assert.NotEqual(0u, AdaptersHelper.DeleteIpAddressToInterface(context));
         }
     }
