@@ -14,7 +14,7 @@ namespace EthernetTool.Commn
         /// <summary>
         /// 程序所在目录（带结尾分隔符）
         /// </summary>
-        public static readonly string EXE_BASE_PATH = AppDomain.CurrentDomain.BaseDirectory;
+        public static readonly string EXE_BASE_PATH = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
         /// <summary>
         /// 设备网页文件地址
         /// </summary>
