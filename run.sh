@@ -41,6 +41,8 @@ lan_up() {
     # Dns.GetHostAddresses(Dns.GetHostName()) answers the program's LAN address
     mkdir -p /etc/netns/$NS-app
     printf '127.0.0.1 localhost\n198.51.100.10 %s\n' "$(hostname)" > /etc/netns/$NS-app/hosts
+    # no name server on this LAN: lookups fail at once (`arp -a` looks up every neighbour's name)
+    : > /etc/netns/$NS-app/resolv.conf
 }
 
 devices_up() {
@@ -92,10 +94,12 @@ case "$MODE" in
         lan_up
         devices_up
         display_up
-        # the program keeps config/ and language/ in the folder it starts in: a fresh one for each run
+        # the program keeps config/ and language/ in the folder it starts in: a fresh one for each run;
+        # xunit works in the tests' own folder, so the build is copied into the fresh one
         tests=$ROOT/tests/EthernetTool.Tests/bin/Debug/net48
         rm -rf "$RUN/work" && mkdir -p "$RUN/work" && cd "$RUN/work"
-        ip netns exec $NS-app env DISPLAY="$DISPLAY" mono "$tests/xunit.console.exe" "$tests/EthernetTool.Tests.dll"
+        cp "$tests"/*.dll "$tests"/*.exe "$tests"/*.config "$tests"/*.pdb .
+        ip netns exec $NS-app env DISPLAY="$DISPLAY" mono xunit.console.exe EthernetTool.Tests.dll
         ;;
     *)
         echo "usage: $0 start|test" >&2
