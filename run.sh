@@ -95,11 +95,12 @@ case "$MODE" in
         devices_up
         display_up
         # the program keeps config/ and language/ in the folder it starts in: a fresh one for each run;
-        # xunit works in the tests' own folder, so the build is copied into the fresh one
+        # xunit works in the tests' own folder, so the build is copied into the fresh one;
+        # ET_RUN tells the tests where the stand-ins put what they received
         tests=$ROOT/tests/EthernetTool.Tests/bin/Debug/net48
         rm -rf "$RUN/work" && mkdir -p "$RUN/work" && cd "$RUN/work"
         cp "$tests"/*.dll "$tests"/*.exe "$tests"/*.config "$tests"/*.pdb .
-        ip netns exec $NS-app env DISPLAY="$DISPLAY" mono xunit.console.exe EthernetTool.Tests.dll
+        ip netns exec $NS-app env DISPLAY="$DISPLAY" ET_RUN="$RUN" mono xunit.console.exe EthernetTool.Tests.dll
         ;;
     *)
         echo "usage: $0 start|test" >&2
