@@ -102,10 +102,11 @@ case "$MODE" in
         devices_up
         display_up
         # the program keeps config/ and language/ in the folder it starts in, and xunit works in the tests' folder:
-        # a fresh copy of it for each run; no shadow copy, so that Mono finds libiphlpapi.so beside EthernetTool.exe
+        # a fresh copy of it for each run; no shadow copy, so that Mono finds libiphlpapi.so beside EthernetTool.exe;
+        # ET_RUN tells the tests where the stand-ins put what they received
         tests=$ROOT/tests/EthernetTool.Tests/bin/Debug/net48
         rm -rf "$RUN/work" && mkdir -p "$RUN/work" && cp "$tests"/*.{dll,exe,config,so} "$RUN/work" && cd "$RUN/work"
-        ip netns exec $NS-app env DISPLAY="$DISPLAY" mono xunit.console.exe EthernetTool.Tests.dll -noshadow
+        ip netns exec $NS-app env DISPLAY="$DISPLAY" ET_RUN="$RUN" mono xunit.console.exe EthernetTool.Tests.dll -noshadow
         ;;
     *)
         echo "usage: $0 start|test" >&2
