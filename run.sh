@@ -38,9 +38,10 @@ lan_up() {
         ip -n "$ns" link set eth0 up
         ip -n "$ns" route add default dev eth0
     done
-    # Dns.GetHostAddresses(Dns.GetHostName()) answers the program's LAN address
+    # Dns.GetHostAddresses(Dns.GetHostName()) answers the program's LAN address; the devices' names spare
+    # `arp -a` (AdaptersHelper.GetARPResult, at every start) a DNS lookup that this LAN cannot answer
     mkdir -p /etc/netns/$NS-app
-    printf '127.0.0.1 localhost\n198.51.100.10 %s\n' "$(hostname)" > /etc/netns/$NS-app/hosts
+    printf '127.0.0.1 localhost\n198.51.100.10 %s\n198.51.100.20 dev1\n198.51.100.21 dev2\n' "$(hostname)" > /etc/netns/$NS-app/hosts
 }
 
 devices_up() {
