@@ -1454,29 +1454,33 @@ namespace EthernetTool
                     lock (LocalDevicesLocker)
                     {
                         var discoveredDevice = SearchedDevices.Find(tx => tx.MAC == device.MAC && tx.IP == device.IP);
-                        if (discoveredDevice == null)
+                        // 表格绑定在界面上：行的增改在界面线程里做
+                        this.Invoke(new Action(() =>
                         {
-                            SearchedDevices.Add(device);
-                            if (device.MAC == currentWebPageMac)
+                            if (discoveredDevice == null)
                             {
-                                dtDevice.Rows.Add(device.IP, device.DevName, device.MAC, device.ETHVersion, "√", device.User_Web_Addr, device.User_Para_Addr, device.Flag);
+                                SearchedDevices.Add(device);
+                                if (device.MAC == currentWebPageMac)
+                                {
+                                    dtDevice.Rows.Add(device.IP, device.DevName, device.MAC, device.ETHVersion, "√", device.User_Web_Addr, device.User_Para_Addr, device.Flag);
+                                }
+                                else
+                                {
+                                    dtDevice.Rows.Add(device.IP, device.DevName, device.MAC, device.ETHVersion, "", device.User_Web_Addr, device.User_Para_Addr, device.Flag);
+                                }
                             }
                             else
                             {
-                                dtDevice.Rows.Add(device.IP, device.DevName, device.MAC, device.ETHVersion, "", device.User_Web_Addr, device.User_Para_Addr, device.Flag);
+                                SearchedDevices.Remove(discoveredDevice);
+                                SearchedDevices.Add(device);
+                                var dr = dtDevice.Select("MacAddr = '" + device.MAC?.Replace("'", "''") + "' and deviceIP = '" + device.IP?.Replace("'", "''") + "'");
+                                dr[0]["DeviceName"] = device.DevName.ToString();
+                                dr[0]["Version"] = device.ETHVersion.ToString();
+                                dr[0]["User_Web_Addr"] = device.User_Web_Addr.ToString();
+                                dr[0]["User_Para_Addr"] = device.User_Para_Addr.ToString();
+                                dr[0]["Flag"] = device.Flag.ToString();
                             }
-                        }
-                        else
-                        {
-                            SearchedDevices.Remove(discoveredDevice);
-                            SearchedDevices.Add(device);
-                            var dr = dtDevice.Select("MacAddr = '" + device.MAC?.Replace("'", "''") + "' and deviceIP = '" + device.IP?.Replace("'", "''") + "'");
-                            dr[0]["DeviceName"] = device.DevName.ToString();
-                            dr[0]["Version"] = device.ETHVersion.ToString();
-                            dr[0]["User_Web_Addr"] = device.User_Web_Addr.ToString();
-                            dr[0]["User_Para_Addr"] = device.User_Para_Addr.ToString();
-                            dr[0]["Flag"] = device.Flag.ToString();
-                        }
+                        }));
                         Trace.WriteLine(DateTime.Now.ToString());
                         this.BeginInvoke(new Action(() =>
                         {
