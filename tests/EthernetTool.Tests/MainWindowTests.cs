@@ -89,6 +89,7 @@ namespace EthernetTool.Tests
         public void AdPictureOpensTheVendorPageInTheSystemBrowser()
         {
             var opened = Path.GetFullPath("opened.txt");
+            File.Delete(opened);
             var bin = Directory.CreateDirectory(Path.GetFullPath("fakebin")).FullName;
             File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" >> " + opened + "\n");
             Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
