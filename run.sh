@@ -40,7 +40,8 @@ lan_up() {
         ip -n "$ns" link set eth0 up
         ip -n "$ns" route add default dev eth0
     done
-    # Dns.GetHostAddresses(Dns.GetHostName()) answers the program's LAN address
+    # Dns.GetHostAddresses(Dns.GetHostName()) answers the program's LAN address; the devices' names spare
+    # `arp -a` (AdaptersHelper.GetARPResult, at every start) a DNS lookup that this LAN cannot answer
     mkdir -p /etc/netns/$NS-app
     printf '127.0.0.1 localhost\n198.51.100.10 %s\n' "$(hostname)" > /etc/netns/$NS-app/hosts
     # `arp -a` lists the program's own address, as on Windows, so a temporary address never takes it
