@@ -41,7 +41,7 @@ namespace CyroTo.Example
             Console.WriteLine($"washed: {washed}  friendly: {TextUtil.FriendlyMacAddress(washed)}");
 
             // 24: a device found by the search
-            var dev = new DiscoveredDevice(IPAddress.Parse("192.0.2.7"), "a4-5e-60-c1-d2-0f", "SN0001", "Module-1", "V1.3.4");
+            var dev = new DiscoveredDevice(IPAddress.Parse("198.51.100.7"), "a4-5e-60-c1-d2-0f", "SN0001", "Module-1", "V1.3.4");
             Console.WriteLine($"device: {dev.IP} {dev.MAC} id={dev.Id} {dev.Name} {dev.Ver}");
         }
     }
