@@ -52,7 +52,7 @@ lan_up() {
 
 devices_up() {
     local device="dotnet $ROOT/stubs/Device/bin/Debug/net10.0/Device.dll"
-    mkdir -p "$RUN"
+    rm -rf "$RUN" && mkdir -p "$RUN"
     ip netns exec $NS-dev1 $device --ip 198.51.100.20 --mac 02:00:5E:10:00:20 --name ETH-OLD --search binary \
         --out "$RUN/dev1" > "$RUN/dev1.log" 2>&1 &
     PIDS+=($!)

@@ -60,6 +60,9 @@ namespace EthernetTool.Tests
         /// <summary>A shown main window, as Program.Main starts it.</summary>
         public static MainForm StartMainForm()
         {
+            // the earlier tests' forms and images are finalized now, not while this window draws (libgdiplus is not thread-safe)
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             var form = new MainForm();
             form.Show();
             Pump(() => false, 300);
