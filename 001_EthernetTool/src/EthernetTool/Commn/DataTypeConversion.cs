@@ -141,12 +141,7 @@ namespace EthernetTool.Commn
         /// </summary>
         public static byte LRC(byte[] bytes)
         {
-            int sum = 0;
-            foreach (byte b in bytes)
-            {
-                sum += b;
-            }
-            return (byte)(-sum);
+            return (byte)(-CRCCheckBin(bytes));
         }
 
         /// <summary>
