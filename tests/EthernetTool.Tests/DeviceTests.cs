@@ -18,7 +18,6 @@ namespace EthernetTool.Tests
         const string Old = "02 00 5E 10 00 20", Json = "02 00 5E 10 00 21";
         const string Changed = "1 198.51.100.99 255.255.0.0 198.51.100.254";
         readonly MainForm form = Ui.StartMainForm();
-        readonly SynchronizationContext window = SynchronizationContext.Current;
 
         DataGridView Grid => Ui.Get<DataGridView>(form, "dgv_devices");
         DataTable Devices => Ui.Get<DataTable>(form, "dtDevice");
@@ -28,17 +27,11 @@ namespace EthernetTool.Tests
 
         static string Lang(string key) => new LanguageManager().AllLangFun(key);
 
-        /// <summary>The stand-in's log lines that contain the text: run/&lt;ns&gt;/dev1.log (old protocol) or dev2.log (JSON), beside the run's folder.</summary>
+        /// <summary>The stand-in's log lines that contain the text: dev1.log (old protocol) or dev2.log (JSON).</summary>
         static int Logged(string mac, string text) =>
-            File.ReadAllLines(Path.Combine(Environment.GetEnvironmentVariable("PWD"), "..", mac == Old ? "dev1.log" : "dev2.log")).Count(l => l.Contains(text));
+            File.ReadAllLines(Path.Combine(Ui.Devices, mac == Old ? "dev1.log" : "dev2.log")).Count(l => l.Contains(text));
 
-        /// <summary>Runs a handler in the window's own context, as under Application.Run: its awaits come back through
-        /// the message loop (xunit's context would wait for ever for the receive loop that the first command starts).</summary>
-        void Run(string handler, object sender, EventArgs e)
-        {
-            SynchronizationContext.SetSynchronizationContext(window);
-            Ui.Call(form, handler, sender, e);
-        }
+        void Run(string handler, object sender, EventArgs e) => Ui.Handle(form, handler, sender, e);
 
         void Search(int rows = 3)
         {

@@ -30,6 +30,17 @@ namespace EthernetTool.Tests
             return target.GetType().GetMethod(name, All).Invoke(target, args);
         }
 
+        /// <summary>Runs one of the form's event handlers in the window's own context, as under Application.Run: its awaits
+        /// come back through the message loop to the window's thread (xunit's context would run them on its own threads).</summary>
+        public static void Handle(Form form, string handler, object sender, EventArgs e)
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            Call(form, handler, sender, e);
+        }
+
+        /// <summary>The folder where run.sh's device stand-ins log (devN.log) and put what they received (devN/).</summary>
+        public static readonly string Devices = Environment.GetEnvironmentVariable("ET_RUN");
+
         /// <summary>Pumps the message loop until the condition holds; false on timeout.</summary>
         public static bool Pump(Func<bool> until, int timeoutMs = 5000)
         {

@@ -16,7 +16,6 @@ namespace EthernetTool.Tests
     public class UpgradeTests
     {
         // run.sh names the stand-ins' folder: devN/firmware.bin, devN/web, devN/para
-        static readonly string Run = Environment.GetEnvironmentVariable("ET_RUN");
         static readonly Random Random = new Random();
 
         static byte[] Bytes(int count, string head = "")
@@ -86,7 +85,7 @@ namespace EthernetTool.Tests
             File.WriteAllBytes("fw.bin", firmware);
             var end = Upgrade(Open("FwUpForm", 20), Path.GetFullPath("fw.bin"));
             Assert.Equal((Text("lang_msg_UpSuccess"), 100), end);
-            var received = Path.Combine(Run, "dev1", "firmware.bin");
+            var received = Path.Combine(Ui.Devices, "dev1", "firmware.bin");
             Assert.True(Ui.Pump(() => File.Exists(received) && File.ReadAllBytes(received).SequenceEqual(firmware)));
         }
 
@@ -106,7 +105,7 @@ namespace EthernetTool.Tests
             var folder = Folder(name, sub, ("index.htm", Bytes(1500)), ("img/logo.png", Bytes(700)));
             var end = Upgrade(Open(form, 21), folder);
             Assert.Equal((Text("lang_msg_UpSuccess"), 100), end);
-            Assert.True(Ui.Pump(() => Same(Path.Combine(folder, sub), Path.Combine(Run, "dev2", target))));
+            Assert.True(Ui.Pump(() => Same(Path.Combine(folder, sub), Path.Combine(Ui.Devices, "dev2", target))));
         }
 
         [Theory]

@@ -17,24 +17,24 @@ namespace EthernetTool.Tests
         static DataGridView SearchAndClick(MainForm form, string ip)
         {
             var grid = Ui.Get<DataGridView>(form, "dgv_devices");
-            Ui.Call(form, "btn_search_Click", null, EventArgs.Empty);
+            Ui.Handle(form, "btn_search_Click", null, EventArgs.Empty);
             Assert.True(Ui.Pump(() => grid.Enabled && grid.Rows.Cast<DataGridViewRow>().Any(r => r.Cells["deviceIP"].Value.ToString() == ip), 15000));
             var row = grid.Rows.Cast<DataGridViewRow>().First(r => r.Cells["deviceIP"].Value.ToString() == ip);
             grid.CurrentCell = row.Cells[0];
-            Ui.Call(form, "dgv_devices_CellMouseUp", grid, new DataGridViewCellMouseEventArgs(0, row.Index, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
+            Ui.Handle(form, "dgv_devices_CellMouseUp", grid, new DataGridViewCellMouseEventArgs(0, row.Index, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
             Assert.True(Ui.Pump(() => Ui.Get<TextBox>(form, "txtMask").Text != ""));
             return grid;
         }
 
         static void DoubleClick(MainForm form)
         {
-            Ui.Call(form, "dgv_devices_MouseDoubleClick", null, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0));
+            Ui.Handle(form, "dgv_devices_MouseDoubleClick", null, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0));
         }
 
-        /// <summary>A device stand-in's log: run.sh runs the tests in run/&lt;prefix&gt;/work, beside the logs.</summary>
+        /// <summary>A device stand-in's log.</summary>
         static string DeviceLog(string name)
         {
-            return File.ReadAllText(Path.Combine("..", name + ".log"));
+            return File.ReadAllText(Path.Combine(Ui.Devices, name + ".log"));
         }
 
         static bool Ticked(DataGridView grid)
@@ -99,7 +99,7 @@ namespace EthernetTool.Tests
             SearchAndClick(form, "198.51.100.20");
             using (new Dialogs(f => f.DialogResult = DialogResult.Cancel))
             {
-                Ui.Call(form, "外置网页配置ToolStripMenuItem_Click", null, EventArgs.Empty);
+                Ui.Handle(form, "外置网页配置ToolStripMenuItem_Click", null, EventArgs.Empty);
             }
             Assert.True(Ui.Pump(() => File.Exists(opened) && File.ReadAllText(opened) == "http://198.51.100.20:80\n"));
         }
@@ -126,7 +126,7 @@ namespace EthernetTool.Tests
                 Assert.EndsWith("10 / 10", Ui.Get<Label>(waiting, "lblCaption").Text);
                 Assert.Contains("CONTROL RESET", DeviceLog("dev3"));
 
-                Ui.Call(form, "tolStripMClsIP_Click", null, EventArgs.Empty);
+                Ui.Handle(form, "tolStripMClsIP_Click", null, EventArgs.Empty);
                 Assert.Equal(before, Addresses("198.51.100."));
             }
         }
