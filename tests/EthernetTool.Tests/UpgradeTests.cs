@@ -81,7 +81,7 @@ namespace EthernetTool.Tests
         [Fact]
         public void FirmwareBeginningWithTheDeviceMarkArrivesWhole()
         {
-            var firmware = Bytes(4 + 512 * 5 + 100, "ETHA");
+            var firmware = Bytes(4 + 512 * 5 + 1, "ETHA");
             File.WriteAllBytes("fw.bin", firmware);
             var end = Upgrade(Open("FwUpForm", 20), Path.GetFullPath("fw.bin"));
             Assert.Equal((Text("lang_msg_UpSuccess"), 100), end);

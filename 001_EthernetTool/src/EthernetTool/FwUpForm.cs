@@ -235,8 +235,8 @@ namespace EthernetTool
                 }
                 byte[] data = new byte[len + 4];
                 head.CopyTo(data, 0);
-                number.CopyTo(data, 2);
-                number2.CopyTo(data, 3);
+                data[2] = number[0];
+                data[3] = number2[0];
                 DataTypeConversion.subBytes(binData, lenSum, len).CopyTo(data, 4);
                 if (len < 512)
                 {

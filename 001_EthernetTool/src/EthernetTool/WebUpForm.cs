@@ -360,8 +360,8 @@ namespace EthernetTool
 
                 byte[] FwData = new byte[len + 4];
                 SendFwData.CopyTo(FwData, 0);
-                bNum.CopyTo(FwData, 2);
-                mNum.CopyTo(FwData, 3);
+                FwData[2] = bNum[0];
+                FwData[3] = mNum[0];
                 DataTypeConversion.subBytes(binData, SoftPosition, len).CopyTo(FwData, 4);
 
                 if (len < 512)

@@ -351,8 +351,8 @@ namespace EthernetTool
                     len = 512;
                 byte[] bytes = new byte[len + 4];
                 bytes1.CopyTo(bytes, 0);
-                bytes2.CopyTo(bytes, 2);
-                bytes3.CopyTo(bytes, 3);
+                bytes[2] = bytes2[0];
+                bytes[3] = bytes3[0];
                 var data = DataTypeConversion.subBytes(binData, i, len);
                 data.CopyTo(bytes, 4);
 
