@@ -12,6 +12,9 @@ namespace CyroTo.Common.Tests
         {
             Assert.Equal(@"a\r\n\tb", TextUtil.ReplaceToEscapes("a\r\n\tb"));
             Assert.Equal("a\r\n\tb", TextUtil.ReplaceEscapes(@"a\r\n\tb"));
+            // a backslash of the text stays a backslash both ways
+            Assert.Equal(@"C:\\new\\\tb", TextUtil.ReplaceToEscapes("C:\\new\\\tb"));
+            Assert.Equal("C:\\new\\\tb", TextUtil.ReplaceEscapes(@"C:\\new\\\tb"));
 
             string washed = TextUtil.WashingMacString("a4:5e-60 C1.d2_0F");
             Assert.Equal("a45e60C1d20F", washed);
@@ -42,6 +45,8 @@ namespace CyroTo.Common.Tests
         [InlineData("a45e60c1d20g", ":", null)]
         public void FriendlyMacAddress_SeparatesTheSixBytes_OrRefuses(string mac, string separator, string expected)
         {
+            Assert.Equal(expected != null, TextUtil.TryFriendlyMacAddress(mac, out string friendly, separator));
+            Assert.Equal(expected, friendly);
             if (expected is null)
             {
                 Assert.ThrowsAny<ArgumentException>(() => TextUtil.FriendlyMacAddress(mac, separator));

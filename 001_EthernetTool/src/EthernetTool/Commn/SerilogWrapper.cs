@@ -44,7 +44,7 @@ namespace EthernetTool.Commn
             Write(LogEventLevel.Information, message, group);
         }
 
-        public void Warning(string message, string group = "DefaultInformation", Exception exception = null)
+        public void Warning(string message, string group = "DefaultWarning", Exception exception = null)
         {
             Write(LogEventLevel.Warning, message, group, exception);
         }

@@ -10,15 +10,18 @@ namespace CyroTo.Utils
         {
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {
-                Process p = Process.Start(new ProcessStartInfo(file)
+                using (Process p = Process.Start(new ProcessStartInfo(file)
                 {
                     CreateNoWindow = false,
                     UseShellExecute = true,
-                });
-                if (wait)
+                }))
                 {
-                    p.WaitForExit();
-                    return p.ExitCode;
+                    // no process when the file went to an application already running
+                    if (wait && p != null)
+                    {
+                        p.WaitForExit();
+                        return p.ExitCode;
+                    }
                 }
 
                 return 0;

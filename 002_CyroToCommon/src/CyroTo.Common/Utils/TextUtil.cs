@@ -7,6 +7,7 @@ namespace CyroTo.Utils
     {
         static (string, string)[] Escapes = new(string, string)[]
         {
+            ("\\", @"\\"),
             ("\r", @"\r"),
             ("\n", @"\n"),
             ("\t", @"\t"),
@@ -25,13 +26,20 @@ namespace CyroTo.Utils
 
         public static string ReplaceEscapes(string text)
         {
-            string x = text;
-            foreach (var kvp in Escapes)
+            // @"\\" stands for one backslash: the parts between them are read alone, so @"\\n" gives back @"\n"
+            string[] parts = text.Split(new[] { @"\\" }, StringSplitOptions.None);
+            for (int i = 0; i < parts.Length; i++)
             {
-                x = x.Replace(kvp.Item2, kvp.Item1);
+                string x = parts[i];
+                foreach (var kvp in Escapes)
+                {
+                    x = x.Replace(kvp.Item2, kvp.Item1);
+                }
+
+                parts[i] = x;
             }
 
-            return x;
+            return string.Join(@"\", parts);
         }
 
         public static string WashingMacString(string mac)
@@ -51,7 +59,8 @@ namespace CyroTo.Utils
         {
             if (string.IsNullOrEmpty(mac))
             {
-                throw new ArgumentNullException(nameof(mac));
+                output = null;
+                return false;
             }
 
             ReadOnlySpan<char> hex = mac.AsSpan();
@@ -127,7 +136,8 @@ namespace CyroTo.Utils
                     && !(hex[i] <= 'F' && hex[i] >= 'A')
                     && !(hex[i] >= 'a' && hex[i] <= 'f'))
                 {
-                    throw new ArgumentException("mac invalid!", nameof(mac));
+                    output = null;
+                    return false;
                 }
             }
 

@@ -10,10 +10,10 @@ namespace CyroTo.Models.APIResult
         [JsonIgnore]
         public IEnumerable<Dev> AllDevs { get => this.Dev.Concat(this.VirtuaDevices); }
 
-        [JsonProperty("dev")]
+        [JsonProperty("dev", NullValueHandling = NullValueHandling.Ignore)]
         public Dev[] Dev { get; set; } = new Dev[] { };
 
-        [JsonProperty("virtuaDevices")]
+        [JsonProperty("virtuaDevices", NullValueHandling = NullValueHandling.Ignore)]
         public Dev[] VirtuaDevices { get; set; } = new Dev[] { };
     }
 

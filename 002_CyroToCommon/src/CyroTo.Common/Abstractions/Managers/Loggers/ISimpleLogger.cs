@@ -7,7 +7,7 @@ namespace CyroTo.Abstractions
         void Verbose(string message, string group = "DefaultVerbose");
         void Debug(string message, string group = "DefaultDebug");
         void Information(string message, string group = "DefaultInformation");
-        void Warning(string message, string group = "DefaultInformation", Exception exception = null);
+        void Warning(string message, string group = "DefaultWarning", Exception exception = null);
         void Error(string message, Exception exception, string group = "DefaultError");
         void Fatal(string message, Exception exception, string group = "DefaultFatal");
     }
