@@ -90,6 +90,18 @@ namespace EthernetTool.Tests
             Assert.Equal(webPort, Box("txtServerPort").Text);
         }
 
+        [Fact]
+        public void ReadAnswerOfTheParameterBlockAloneIsShownToo()
+        {
+            var block = new byte[67];
+            block[3] = 0x80;
+            block[6] = 80;
+            new byte[] { 20, 100, 51, 198, 1, 100, 51, 198, 0, 255, 255, 255 }.CopyTo(block, 9);
+            Ui.Call(form, "ReceiveData", BitConverter.ToString(block).Replace("-", ""), block);
+            Assert.Equal("0 198.51.100.20 255.255.255.0 198.51.100.1", Shown());
+            Assert.Equal("80", Box("txtServerPort").Text);
+        }
+
         [Theory]
         [InlineData(Old, "198.51.100.20", "0x05 write params", "0x04 save")]
         [InlineData(Json, "198.51.100.21", "SETPARA IP", "CONTROL RESET")]

@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using EthernetTool.Commn;
 using EthernetTool.Language;
@@ -68,6 +69,9 @@ namespace EthernetTool.Tests
             Ui.Pump(() => button.Enabled, timeoutMs);
             var end = (Ui.Get<Label>(form, "lblFwDescript").Text, Ui.Get<ProgressBar>(form, "progressFwUp").Value);
             form.Close();
+            // the receive thread ends with the form
+            var thread = Ui.Get<Thread>(form, "udpFwReciveThread");
+            Assert.True(thread == null || Ui.Pump(() => !thread.IsAlive));
             return end;
         }
 
@@ -83,7 +87,15 @@ namespace EthernetTool.Tests
         {
             var firmware = Bytes(4 + 512 * 5 + 1, "ETHA");
             File.WriteAllBytes("fw.bin", firmware);
-            var end = Upgrade(Open("FwUpForm", 20), Path.GetFullPath("fw.bin"));
+            var form = Open("FwUpForm", 20);
+            // a first press before a local address is chosen fails; the next one, with it, still upgrades
+            form.Show();
+            var local = Ui.Get<ComboBox>(form, "cmbLocalIPAddr");
+            local.SelectedIndex = -1;
+            Ui.Get<Button>(form, "btnFwUp").PerformClick();
+            Assert.Equal(Text("lang_msg_UpFail"), Ui.Get<Label>(form, "lblFwDescript").Text);
+            local.SelectedIndex = 0;
+            var end = Upgrade(form, Path.GetFullPath("fw.bin"));
             Assert.Equal((Text("lang_msg_UpSuccess"), 100), end);
             var received = Path.Combine(Ui.Devices, "dev1", "firmware.bin");
             Assert.True(Ui.Pump(() => File.Exists(received) && File.ReadAllBytes(received).SequenceEqual(firmware)));

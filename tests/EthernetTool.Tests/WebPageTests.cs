@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
+using CefSharp;
 using CefSharp.WinForms;
+using EthernetTool.cefSharp;
 using EthernetTool.Commn;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -80,8 +82,9 @@ namespace EthernetTool.Tests
                     DoubleClick(form);
                     Assert.True(Ui.Pump(() => dialogs.Texts.Any(t => t.StartsWith("400:")), 15000));
                     var log = DeviceLog("dev2");
-                    Assert.Contains("GET /:80:80:80 ", log);
-                    Assert.DoesNotContain("GET /:80:80:80:80", log);
+                    // each retry asks for the device's address with the port, not for a path made of ports
+                    Assert.Contains("GET / from", log);
+                    Assert.DoesNotContain("GET /:80", log);
                     Assert.False(Ticked(grid));
                 }
             }
@@ -89,6 +92,30 @@ namespace EthernetTool.Tests
             {
                 MainForm.pwd = "admin";
             }
+        }
+
+        sealed class Callback : IAuthCallback, IJsDialogCallback
+        {
+            public string Answer;
+            public void Continue(string username, string password) => Answer = username + ":" + password;
+            public void Cancel() => Answer = "cancel";
+            public void Continue(bool success, string userInput) => Answer = success.ToString();
+        }
+
+        [Fact]
+        public void CredentialsGoOnlyToTheOpenedDevice_AndLeavingAPageIsAnswered()
+        {
+            IRequestHandler requests = new RequestEventHandler(new Label());
+            MainForm.currentWebPageHost = "198.51.100.20";
+            var callback = new Callback();
+            Assert.False(requests.GetAuthCredentials(null, null, "http://198.51.100.21/", false, "198.51.100.21", 80, "", "basic", callback));
+            Assert.Null(callback.Answer);
+            Assert.True(requests.GetAuthCredentials(null, null, "http://198.51.100.20/", false, "198.51.100.20", 80, "", "basic", callback));
+            Assert.Equal("admin:admin", callback.Answer);
+
+            IJsDialogHandler dialogs = new JsDialogHandler(new Label());
+            Assert.True(dialogs.OnBeforeUnloadDialog(null, null, "leave?", false, callback));
+            Assert.Equal("True", callback.Answer);
         }
 
         [Fact]
@@ -129,6 +156,21 @@ namespace EthernetTool.Tests
                 Ui.Handle(form, "tolStripMClsIP_Click", null, EventArgs.Empty);
                 Assert.Equal(before, Addresses("198.51.100."));
             }
+        }
+
+        [Fact]
+        public void WaitingWindowClosesWhenItsMethodFails()
+        {
+            var waiting = FrmWaiting.getLoading();
+            waiting.SetExecuteMethod(() => throw new IOException("no device"));
+            bool timedOut = false;
+            using (var timer = new Timer { Interval = 10000 })
+            {
+                timer.Tick += (s, e) => { timedOut = true; waiting.Close(); };
+                timer.Start();
+                waiting.ShowDialog();
+            }
+            Assert.False(timedOut);
         }
 
         [Fact]

@@ -51,6 +51,8 @@ namespace EthernetTool.Communication
             catch (Exception ex)
             {
                 MainForm.serilogWrapper.Error($"SendBroadcast:", ex, "DefaultError");
+                await Task.WhenAll(broadcastClasses.Select(i => i.Stop()));
+                broadcastClasses.Clear();
             }
         }
 

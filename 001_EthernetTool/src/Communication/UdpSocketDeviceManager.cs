@@ -164,7 +164,7 @@ namespace EthernetTool.Communication
 
         public void Send(byte[] send, int bufIndex, int bugLength)
         {
-            if (ip == IPAddress.Broadcast)
+            if (ip.Equals(IPAddress.Broadcast))
                 socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
 
             socket.SendTo(send, bufIndex, bugLength, SocketFlags.None, new IPEndPoint(ip, remoteport));

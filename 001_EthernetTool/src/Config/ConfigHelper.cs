@@ -201,7 +201,7 @@ namespace EthernetTool.Config
             var configObj = await GetBroadcastConfigCoreAsync();
             configObj.Port = port;
             configObj.LocalPort = local_port;
-            if (configObj.Keyword != null)
+            if (keyword != null)
             {
                 configObj.Keyword = keyword;
             }

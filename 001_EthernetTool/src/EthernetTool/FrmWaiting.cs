@@ -74,7 +74,8 @@ namespace EthernetTool
         {
             if (executeMethod != null)
             {
-                Task.Run(executeMethod);
+                //方法出错时也关闭等待窗口
+                Task.Run(executeMethod).ContinueWith(t => CloseLoadingForm(), TaskContinuationOptions.OnlyOnFaulted);
             }
         }
     }

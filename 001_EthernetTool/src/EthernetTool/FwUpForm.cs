@@ -127,6 +127,11 @@ namespace EthernetTool
                     udpClients[i].Close();
                 }
                 udpClients.Clear();
+                for (int i = 0; i < udpRcvClients.Count; i++)
+                {
+                    udpRcvClients[i].Close();
+                }
+                udpRcvClients.Clear();
                 UpgradeIsEnd = false;
                 ReIP = txtDesIPAddr.Text;
                 ReMac = txtDesMACAddr.Text;
@@ -160,6 +165,7 @@ namespace EthernetTool
                 FileStream fsData = new FileStream(FwPath, FileMode.Open, FileAccess.Read);
                 BinaryReader br = new BinaryReader(fsData);
                 binData = br.ReadBytes((int)fsData.Length);
+                br.Close();
                 byte[] byMark = DataTypeConversion.subBytes(binData, 0, 4);
                 strFwMark = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(byMark), null);
                 progressFwUp.Value = 0;
@@ -268,95 +274,104 @@ namespace EthernetTool
         {
             byte[] receive67Data = null, receive69Data = null, receive40300Data = null;
             bool IsSameFwMark = true;
-            while (true)
+            //窗口关闭后句柄销毁，接收线程随之结束
+            while (IsHandleCreated)
             {
                 Thread.Sleep(1);
-                if (IsHandleCreated)
-                    BeginInvoke(new Action(() => {
-                        try
-                        {
-                            if (udpClients.Count > 0)
+                try
+                {
+                    if (IsHandleCreated)
+                        BeginInvoke(new Action(() => {
+                            try
                             {
-                                IsSameFwMark = true;
-                                if(udpRcvClients[0].Available>0)
+                                if (udpClients.Count > 0)
                                 {
-                                    receive67Data = udpRcvClients[0].Receive(ref ipEndPointReceive);
-                                    if (receive67Data.Length == 300 && ipEndPointReceive.Port == bootpc && receive67Data[0] == 1 && receive67Data[1] == 1 && receive67Data[2] == 6 && receive67Data[3] == 0)
+                                    IsSameFwMark = true;
+                                    if(udpRcvClients[0].Available>0)
                                     {
-                                        byte[] byUpgradeFwMark = DataTypeConversion.subBytes(receive67Data, 44, 64);
-                                        string UpgradeFwMark = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(byUpgradeFwMark), null).Replace("\0", "");
-                                        if (strFwMark != UpgradeFwMark)
+                                        receive67Data = udpRcvClients[0].Receive(ref ipEndPointReceive);
+                                        if (receive67Data.Length == 300 && ipEndPointReceive.Port == bootpc && receive67Data[0] == 1 && receive67Data[1] == 1 && receive67Data[2] == 6 && receive67Data[3] == 0)
                                         {
-                                            IsSameFwMark = false;//当正常带出/r 等非法符号时，解析到string时会有编码问题变成乱码
-                                        }
-                                        if (IsSameFwMark)
-                                        {
-                                            lblFwDescript.Text = languageManager.AllLangFun("lang_msg_SendUpRequest");//"发送升级请求..."
-                                            receive67Data[0] = 2;
-                                            receive67Data[1] = 1;
-                                            receive67Data[2] = 6;
-                                            receive67Data[3] = 0;
-                                            DataTypeConversion.subBytes(receive67Data, 4, 4).CopyTo(receive67Data, 4);
-                                            byte[] byFwIP = IPAddress.Parse(ReIP).GetAddressBytes();
-                                            byte[] bySvrIP = IPAddress.Parse(ReSvrIP).GetAddressBytes();
-                                            byte[] bySourceFlie = DataTypeConversion.HexStringToByteArray(DataTypeConversion.ConvertStringToHex(SourceFlie, null));
-                                            byFwIP.CopyTo(receive67Data, 16);
-                                            bySvrIP.CopyTo(receive67Data, 20);
-                                            byUpgradeFwMark.CopyTo(receive67Data, 44);
-                                            bySourceFlie.CopyTo(receive67Data, 108);
-                                            udpClients[1].Send(receive67Data, receive67Data.Length, new IPEndPoint(IPAddress.Parse(BroadcastIP), bootpc));
-                                        }
-                                    }
-                                }else if(udpRcvClients[1].Available > 0)
-                                {
-                                    receive69Data = udpRcvClients[1].Receive(ref ipEndPointReceive);
-                                    if (receive69Data.Length == 21 && ipEndPointReceive.Port == tftpSendPort && ipEndPointReceive.Address.ToString() == ReIP && (receive69Data[0] == 0 || receive69Data[0] == 1))
-                                    {
-                                        string strTmpUpgSourceFile = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(DataTypeConversion.subBytes(receive69Data, 2, 13)), null).Replace("\0", "");
-                                        if (SourceFlie == strTmpUpgSourceFile)
-                                        {
-                                            string strTmpUpgstyle = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(DataTypeConversion.subBytes(receive69Data, 15, 6)), null).Replace("\0", "");
-                                            if (octet == strTmpUpgstyle)
+                                            byte[] byUpgradeFwMark = DataTypeConversion.subBytes(receive67Data, 44, 64);
+                                            string UpgradeFwMark = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(byUpgradeFwMark), null).Replace("\0", "");
+                                            if (strFwMark != UpgradeFwMark)
                                             {
-                                                tmr_TmrOut.Enabled = false;
-                                                Recount = 0;
-                                                FwSendData(1);
+                                                IsSameFwMark = false;//当正常带出/r 等非法符号时，解析到string时会有编码问题变成乱码
+                                            }
+                                            if (IsSameFwMark)
+                                            {
+                                                lblFwDescript.Text = languageManager.AllLangFun("lang_msg_SendUpRequest");//"发送升级请求..."
+                                                receive67Data[0] = 2;
+                                                receive67Data[1] = 1;
+                                                receive67Data[2] = 6;
+                                                receive67Data[3] = 0;
+                                                DataTypeConversion.subBytes(receive67Data, 4, 4).CopyTo(receive67Data, 4);
+                                                byte[] byFwIP = IPAddress.Parse(ReIP).GetAddressBytes();
+                                                byte[] bySvrIP = IPAddress.Parse(ReSvrIP).GetAddressBytes();
+                                                byte[] bySourceFlie = DataTypeConversion.HexStringToByteArray(DataTypeConversion.ConvertStringToHex(SourceFlie, null));
+                                                byFwIP.CopyTo(receive67Data, 16);
+                                                bySvrIP.CopyTo(receive67Data, 20);
+                                                byUpgradeFwMark.CopyTo(receive67Data, 44);
+                                                bySourceFlie.CopyTo(receive67Data, 108);
+                                                udpClients[1].Send(receive67Data, receive67Data.Length, new IPEndPoint(IPAddress.Parse(BroadcastIP), bootpc));
                                             }
                                         }
-                                    }
-                                }else if(udpClients[2].Available> 0)
-                                {
-                                    receive40300Data = udpClients[2].Receive(ref ipEndPointReceive);
-                                    if (receive40300Data.Length == 4 && ipEndPointReceive.Port == tftpSendPort && ipEndPointReceive.Address.ToString() == ReIP)
+                                    }else if(udpRcvClients[1].Available > 0)
                                     {
-                                        tmr_TmrOut.Enabled = false;
-                                        if (receive40300Data[0] == 0 && receive40300Data[1] == 4)
+                                        receive69Data = udpRcvClients[1].Receive(ref ipEndPointReceive);
+                                        if (receive69Data.Length == 21 && ipEndPointReceive.Port == tftpSendPort && ipEndPointReceive.Address.ToString() == ReIP && (receive69Data[0] == 0 || receive69Data[0] == 1))
                                         {
-                                            if (UpgradeIsEnd)
+                                            string strTmpUpgSourceFile = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(DataTypeConversion.subBytes(receive69Data, 2, 13)), null).Replace("\0", "");
+                                            if (SourceFlie == strTmpUpgSourceFile)
                                             {
-                                                lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpSuccess");
-                                                btnFwUp.Enabled = true;
-                                                btnExit.Enabled = true;
+                                                string strTmpUpgstyle = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(DataTypeConversion.subBytes(receive69Data, 15, 6)), null).Replace("\0", "");
+                                                if (octet == strTmpUpgstyle)
+                                                {
+                                                    tmr_TmrOut.Enabled = false;
+                                                    Recount = 0;
+                                                    FwSendData(1);
+                                                }
                                             }
-                                            else
+                                        }
+                                    }else if(udpClients[2].Available> 0)
+                                    {
+                                        receive40300Data = udpClients[2].Receive(ref ipEndPointReceive);
+                                        if (receive40300Data.Length == 4 && ipEndPointReceive.Port == tftpSendPort && ipEndPointReceive.Address.ToString() == ReIP)
+                                        {
+                                            tmr_TmrOut.Enabled = false;
+                                            if (receive40300Data[0] == 0 && receive40300Data[1] == 4)
                                             {
-                                                int num = receive40300Data[2] * 16 * 16 + receive40300Data[3];
-                                                FwSendData(num + 1);
+                                                if (UpgradeIsEnd)
+                                                {
+                                                    lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpSuccess");
+                                                    btnFwUp.Enabled = true;
+                                                    btnExit.Enabled = true;
+                                                }
+                                                else
+                                                {
+                                                    int num = receive40300Data[2] * 16 * 16 + receive40300Data[3];
+                                                    Recount = 0;
+                                                    FwSendData(num + 1);
+                                                }
                                             }
                                         }
                                     }
                                 }
                             }
-                        }
-                        catch
-                        {
-                            btnExit.Enabled = true;
-                            btnFwUp.Enabled = true;
-                            tmr_TmrOut.Enabled = false;
-                            progressFwUp.Value = 0;
-                            lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpFail");
-                        }
-                    }));
+                            catch
+                            {
+                                btnExit.Enabled = true;
+                                btnFwUp.Enabled = true;
+                                tmr_TmrOut.Enabled = false;
+                                progressFwUp.Value = 0;
+                                lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpFail");
+                            }
+                        }));
+                }
+                catch (InvalidOperationException)
+                {
+                    //判断之后窗口才关闭：句柄已销毁，循环随之结束
+                }
             }
         }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
+using CyroTo.Utils;
 
 namespace EthernetTool.Language
 {
@@ -40,7 +41,7 @@ namespace EthernetTool.Language
             StreamReader sr = new StreamReader(filepath, Encoding.Default);
             while (!sr.EndOfStream)
             {
-                string strline = sr.ReadLine().Replace("\r\n", "");
+                string strline = TextUtil.ReplaceEscapes(sr.ReadLine().Replace("\r\n", ""));
                 string[] strSplit = strline.Split('|');
                 if (strSplit.Length == 3)
                 {
@@ -218,7 +219,8 @@ namespace EthernetTool.Language
             StreamWriter sw = new StreamWriter(Fs, Encoding.Default);
             for (int i = 0; i < languageMaps.Count; i++)
             {
-                sw.WriteLine(languageMaps[i].LanguageName + "|" + languageMaps[i].ZhName + "|" + languageMaps[i].EnName);
+                //换行等控制字符写成转义，按行读回时不被拆开
+                sw.WriteLine(TextUtil.ReplaceToEscapes(languageMaps[i].LanguageName + "|" + languageMaps[i].ZhName + "|" + languageMaps[i].EnName));
             }
             sw.Flush();
             sw.Close();

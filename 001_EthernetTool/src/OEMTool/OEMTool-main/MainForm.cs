@@ -63,6 +63,7 @@ namespace EthernetTool
         private byte[] ReadParamBuf = new byte[67];
         int LoadNum = 0;
         string currentWebPageMac = "";
+        public static string currentWebPageHost = "";
         private object LocalDevicesLocker = new object();
         public MainForm()
         {
@@ -485,7 +486,7 @@ namespace EthernetTool
                                         Console.WriteLine("RequestContext.ClearHttpAuthCredentials returned " + x.Result);
                                     });
                     var port = txtServerPort.Text == "" ? "80" : txtServerPort.Text;
-                    chromeBrowser.Load(e.Url+":"+port);
+                    chromeBrowser.Load("http://" + currentWebPageHost + ":" + port);
                     LoadNum++;
                     return;
                 }
@@ -503,6 +504,7 @@ namespace EthernetTool
         //打开内置网页
         private void openCEFBrowser(string url)
         {
+            currentWebPageHost = Uri.TryCreate(url, UriKind.Absolute, out Uri uri) ? uri.Host : "";
             chromeBrowser.Load(url);
             serilogWrapper.Information("加载内置网页：" + url, "DefaultInformation");
             Trace.WriteLine("加载内置网页：" + url);
@@ -1159,6 +1161,7 @@ namespace EthernetTool
                         }
                     }
                     break;
+                case 67:
                 case 130:
                 case 193:
                 case 256:
@@ -1730,7 +1733,7 @@ namespace EthernetTool
         {
             if (m.Msg == 0x0003) // WM_MOVE = 0x0003
             {
-                chromeBrowser.Focus();
+                chromeBrowser?.Focus();
             }
             base.WndProc(ref m);
         }
@@ -1815,7 +1818,6 @@ namespace EthernetTool
                 {
                     ParamUpForm.Submask = "";
                 }
-                ParamUpForm.Submask = txtMask.Text;
                 CommanMethod.User_Para_Add = User_Para_Addr;
                 CommanMethod.Flag = Flag;
                 ParamUpForm frm = new ParamUpForm();

@@ -57,6 +57,8 @@ namespace EthernetTool
 
         bool IJsDialogHandler.OnBeforeUnloadDialog(IWebBrowser chromiumWebBrowser, IBrowser browser, string message, bool isReload, IJsDialogCallback callback)
         {
+            //不弹出离开页面的提示，直接允许离开
+            callback.Continue(true, string.Empty);
             return true;
         }
 

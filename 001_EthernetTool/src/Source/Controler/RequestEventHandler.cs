@@ -20,8 +20,8 @@ namespace EthernetTool.cefSharp
 
         bool IRequestHandler.GetAuthCredentials(IWebBrowser chromiumWebBrowser, IBrowser browser, string originUrl, bool isProxy, string host, int port, string realm, string scheme, IAuthCallback callback)
         {
-            //只回答设备网页的Basic认证，代理认证不处理
-            if (isProxy || !string.Equals(scheme, "basic", StringComparison.OrdinalIgnoreCase))
+            //只回答所打开设备网页的Basic认证，代理认证和其他主机不处理
+            if (isProxy || !string.Equals(scheme, "basic", StringComparison.OrdinalIgnoreCase) || host != MainForm.currentWebPageHost)
             {
                 return false;
             }
