@@ -189,10 +189,10 @@ namespace EthernetTool.Communication
                                     discovered.ProtolFlag = 0;
                                     discovered.LocalIP = LocalIp;
                                     discovered.LocalPort = LocalPort;
+                                    discovered.DevPort = ((IPEndPoint)remote).Port;
+                                    await func(discovered);
                                 }
                             }
-                            discovered.DevPort = ((IPEndPoint)remote).Port;
-                            await func(discovered);
                         }
                         else
                         {

@@ -49,6 +49,7 @@ namespace EthernetTool.Communication
                         var cancellationTokenSource = new System.Threading.CancellationTokenSource(timeout);
                         var cancellationToken = cancellationTokenSource.Token;
                         cancellationToken.Register(tcs => ((TaskCompletionSource<byte[]>)tcs).TrySetCanceled(), waitTCS);
+                        waitTCS.Task.ContinueWith(t => cancellationTokenSource.Dispose());
                     }
                     SendCore(buf, waitTCS);
                     result = await waitTCS.Task.ConfigureAwait(false);

@@ -314,8 +314,9 @@ namespace EthernetTool
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
+                MainForm.serilogWrapper.Error("btnFwUp_Click:", ex, "DefaultError");
                 lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpFail");
                 btnExit.Enabled = true;
                 btnFwUp.Enabled = true;
@@ -500,6 +501,12 @@ namespace EthernetTool
                                             {
                                                 if (UpgradeIsEnd)
                                                 {
+                                                    //之前块的重复应答：最后一块尚未应答，继续等待
+                                                    if (receive40300Data[2] * 256 + receive40300Data[3] != NowNum)
+                                                    {
+                                                        tmr_TmrOut.Enabled = true;
+                                                        return;
+                                                    }
                                                     lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpSuccess");
                                                     btnFwUp.Enabled = true;
                                                     btnExit.Enabled = true;

@@ -609,6 +609,8 @@ namespace EthernetTool
                         for (int i = list.Count - 1; i >= 0; i--)
                         {
                             AdaptersHelper.DeleteIpAddressToInterface(list[i].NTEContext);
+                            temporaryIPs.Remove(list[i]);
+                            DeleteTmpIp = string.Join(",", DeleteTmpIp.Split(',').Where(context => context != list[i].NTEContext.ToString()));
                             list.RemoveAt(i);
                         }
                     }
