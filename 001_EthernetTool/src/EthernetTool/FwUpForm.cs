@@ -203,7 +203,8 @@ namespace EthernetTool
                 udpClients[0].Send(packEthData, packEthData.Length, new IPEndPoint(IPAddress.Parse(BroadcastIP), discard));
                 if (udpFwReciveThread == null || !udpFwReciveThread.IsAlive)
                 {
-                    udpFwReciveThread = new Thread(udpReceived)
+                    //判断之后窗口才关闭：BeginInvoke因句柄已销毁而抛出，线程随之结束
+                    udpFwReciveThread = new Thread(() => { try { udpReceived(); } catch (InvalidOperationException) { } })
                     {
                         IsBackground = true,
                     };
@@ -279,106 +280,99 @@ namespace EthernetTool
             while (IsHandleCreated)
             {
                 Thread.Sleep(1);
-                try
-                {
-                    if (IsHandleCreated)
-                        BeginInvoke(new Action(() => {
-                            try
+                if (IsHandleCreated)
+                    BeginInvoke(new Action(() => {
+                        try
+                        {
+                            if (udpClients.Count > 0)
                             {
-                                if (udpClients.Count > 0)
+                                IsSameFwMark = true;
+                                if(udpRcvClients[0].Available>0)
                                 {
-                                    IsSameFwMark = true;
-                                    if(udpRcvClients[0].Available>0)
+                                    receive67Data = udpRcvClients[0].Receive(ref ipEndPointReceive);
+                                    if (receive67Data.Length == 300 && ipEndPointReceive.Port == bootpc && receive67Data[0] == 1 && receive67Data[1] == 1 && receive67Data[2] == 6 && receive67Data[3] == 0)
                                     {
-                                        receive67Data = udpRcvClients[0].Receive(ref ipEndPointReceive);
-                                        if (receive67Data.Length == 300 && ipEndPointReceive.Port == bootpc && receive67Data[0] == 1 && receive67Data[1] == 1 && receive67Data[2] == 6 && receive67Data[3] == 0)
+                                        byte[] byUpgradeFwMark = DataTypeConversion.subBytes(receive67Data, 44, 64);
+                                        string UpgradeFwMark = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(byUpgradeFwMark), null).Replace("\0", "");
+                                        if (strFwMark != UpgradeFwMark)
                                         {
-                                            byte[] byUpgradeFwMark = DataTypeConversion.subBytes(receive67Data, 44, 64);
-                                            string UpgradeFwMark = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(byUpgradeFwMark), null).Replace("\0", "");
-                                            if (strFwMark != UpgradeFwMark)
+                                            IsSameFwMark = false;//当正常带出/r 等非法符号时，解析到string时会有编码问题变成乱码
+                                        }
+                                        if (IsSameFwMark)
+                                        {
+                                            lblFwDescript.Text = languageManager.AllLangFun("lang_msg_SendUpRequest");//"发送升级请求..."
+                                            receive67Data[0] = 2;
+                                            receive67Data[1] = 1;
+                                            receive67Data[2] = 6;
+                                            receive67Data[3] = 0;
+                                            DataTypeConversion.subBytes(receive67Data, 4, 4).CopyTo(receive67Data, 4);
+                                            byte[] byFwIP = IPAddress.Parse(ReIP).GetAddressBytes();
+                                            byte[] bySvrIP = IPAddress.Parse(ReSvrIP).GetAddressBytes();
+                                            byte[] bySourceFlie = DataTypeConversion.HexStringToByteArray(DataTypeConversion.ConvertStringToHex(SourceFlie, null));
+                                            byFwIP.CopyTo(receive67Data, 16);
+                                            bySvrIP.CopyTo(receive67Data, 20);
+                                            byUpgradeFwMark.CopyTo(receive67Data, 44);
+                                            bySourceFlie.CopyTo(receive67Data, 108);
+                                            udpClients[1].Send(receive67Data, receive67Data.Length, new IPEndPoint(IPAddress.Parse(BroadcastIP), bootpc));
+                                        }
+                                    }
+                                }else if(udpRcvClients[1].Available > 0)
+                                {
+                                    receive69Data = udpRcvClients[1].Receive(ref ipEndPointReceive);
+                                    if (receive69Data.Length == 21 && ipEndPointReceive.Port == tftpSendPort && ipEndPointReceive.Address.ToString() == ReIP && (receive69Data[0] == 0 || receive69Data[0] == 1))
+                                    {
+                                        string strTmpUpgSourceFile = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(DataTypeConversion.subBytes(receive69Data, 2, 13)), null).Replace("\0", "");
+                                        if (SourceFlie == strTmpUpgSourceFile)
+                                        {
+                                            string strTmpUpgstyle = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(DataTypeConversion.subBytes(receive69Data, 15, 6)), null).Replace("\0", "");
+                                            if (octet == strTmpUpgstyle)
                                             {
-                                                IsSameFwMark = false;//当正常带出/r 等非法符号时，解析到string时会有编码问题变成乱码
-                                            }
-                                            if (IsSameFwMark)
-                                            {
-                                                lblFwDescript.Text = languageManager.AllLangFun("lang_msg_SendUpRequest");//"发送升级请求..."
-                                                receive67Data[0] = 2;
-                                                receive67Data[1] = 1;
-                                                receive67Data[2] = 6;
-                                                receive67Data[3] = 0;
-                                                DataTypeConversion.subBytes(receive67Data, 4, 4).CopyTo(receive67Data, 4);
-                                                byte[] byFwIP = IPAddress.Parse(ReIP).GetAddressBytes();
-                                                byte[] bySvrIP = IPAddress.Parse(ReSvrIP).GetAddressBytes();
-                                                byte[] bySourceFlie = DataTypeConversion.HexStringToByteArray(DataTypeConversion.ConvertStringToHex(SourceFlie, null));
-                                                byFwIP.CopyTo(receive67Data, 16);
-                                                bySvrIP.CopyTo(receive67Data, 20);
-                                                byUpgradeFwMark.CopyTo(receive67Data, 44);
-                                                bySourceFlie.CopyTo(receive67Data, 108);
-                                                udpClients[1].Send(receive67Data, receive67Data.Length, new IPEndPoint(IPAddress.Parse(BroadcastIP), bootpc));
+                                                tmr_TmrOut.Enabled = false;
+                                                Recount = 0;
+                                                FwSendData(1);
                                             }
                                         }
-                                    }else if(udpRcvClients[1].Available > 0)
+                                    }
+                                }else if(udpClients[2].Available> 0)
+                                {
+                                    receive40300Data = udpClients[2].Receive(ref ipEndPointReceive);
+                                    if (receive40300Data.Length == 4 && ipEndPointReceive.Port == tftpSendPort && ipEndPointReceive.Address.ToString() == ReIP)
                                     {
-                                        receive69Data = udpRcvClients[1].Receive(ref ipEndPointReceive);
-                                        if (receive69Data.Length == 21 && ipEndPointReceive.Port == tftpSendPort && ipEndPointReceive.Address.ToString() == ReIP && (receive69Data[0] == 0 || receive69Data[0] == 1))
+                                        tmr_TmrOut.Enabled = false;
+                                        if (receive40300Data[0] == 0 && receive40300Data[1] == 4)
                                         {
-                                            string strTmpUpgSourceFile = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(DataTypeConversion.subBytes(receive69Data, 2, 13)), null).Replace("\0", "");
-                                            if (SourceFlie == strTmpUpgSourceFile)
+                                            if (UpgradeIsEnd)
                                             {
-                                                string strTmpUpgstyle = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(DataTypeConversion.subBytes(receive69Data, 15, 6)), null).Replace("\0", "");
-                                                if (octet == strTmpUpgstyle)
+                                                //之前块的重复应答：最后一块尚未应答，继续等待
+                                                if (receive40300Data[2] * 16 * 16 + receive40300Data[3] != NowNum)
                                                 {
-                                                    tmr_TmrOut.Enabled = false;
-                                                    Recount = 0;
-                                                    FwSendData(1);
+                                                    tmr_TmrOut.Enabled = true;
+                                                    return;
                                                 }
+                                                lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpSuccess");
+                                                btnFwUp.Enabled = true;
+                                                btnExit.Enabled = true;
                                             }
-                                        }
-                                    }else if(udpClients[2].Available> 0)
-                                    {
-                                        receive40300Data = udpClients[2].Receive(ref ipEndPointReceive);
-                                        if (receive40300Data.Length == 4 && ipEndPointReceive.Port == tftpSendPort && ipEndPointReceive.Address.ToString() == ReIP)
-                                        {
-                                            tmr_TmrOut.Enabled = false;
-                                            if (receive40300Data[0] == 0 && receive40300Data[1] == 4)
+                                            else
                                             {
-                                                if (UpgradeIsEnd)
-                                                {
-                                                    //之前块的重复应答：最后一块尚未应答，继续等待
-                                                    if (receive40300Data[2] * 16 * 16 + receive40300Data[3] != NowNum)
-                                                    {
-                                                        tmr_TmrOut.Enabled = true;
-                                                        return;
-                                                    }
-                                                    lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpSuccess");
-                                                    btnFwUp.Enabled = true;
-                                                    btnExit.Enabled = true;
-                                                }
-                                                else
-                                                {
-                                                    int num = receive40300Data[2] * 16 * 16 + receive40300Data[3];
-                                                    Recount = 0;
-                                                    FwSendData(num + 1);
-                                                }
+                                                int num = receive40300Data[2] * 16 * 16 + receive40300Data[3];
+                                                Recount = 0;
+                                                FwSendData(num + 1);
                                             }
                                         }
                                     }
                                 }
                             }
-                            catch
-                            {
-                                btnExit.Enabled = true;
-                                btnFwUp.Enabled = true;
-                                tmr_TmrOut.Enabled = false;
-                                progressFwUp.Value = 0;
-                                lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpFail");
-                            }
-                        }));
-                }
-                catch (InvalidOperationException)
-                {
-                    //判断之后窗口才关闭：句柄已销毁，循环随之结束
-                }
+                        }
+                        catch
+                        {
+                            btnExit.Enabled = true;
+                            btnFwUp.Enabled = true;
+                            tmr_TmrOut.Enabled = false;
+                            progressFwUp.Value = 0;
+                            lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpFail");
+                        }
+                    }));
             }
         }
 

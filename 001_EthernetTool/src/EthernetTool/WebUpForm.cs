@@ -309,7 +309,8 @@ namespace EthernetTool
 
                 if (udpFwReciveThread == null || ! udpFwReciveThread.IsAlive)
                 {
-                    udpFwReciveThread = new Thread(udpReceived) { IsBackground = true };
+                    //判断之后窗口才关闭：BeginInvoke因句柄已销毁而抛出，线程随之结束
+                    udpFwReciveThread = new Thread(() => { try { udpReceived(); } catch (InvalidOperationException) { } }) { IsBackground = true };
                     udpFwReciveThread.Start();
                 }
 
@@ -406,136 +407,129 @@ namespace EthernetTool
             while (IsHandleCreated)
             {
                 Thread.Sleep(1);
-                try
+                if (IsHandleCreated)
                 {
-                    if (IsHandleCreated)
+                    BeginInvoke(new Action(() =>
                     {
-                        BeginInvoke(new Action(() =>
+                        try
                         {
-                            try
+                            if (udpClients.Count > 0)
                             {
-                                if (udpClients.Count > 0)
+                                IsSameFwMark = true;
+                                if (udpRcvClients[0].Available > 0)
                                 {
-                                    IsSameFwMark = true;
-                                    if (udpRcvClients[0].Available > 0)
+                                    receive67Data = udpRcvClients[0].Receive(ref ipEndPointReceive);
+                                    if (receive67Data.Length == 300 && ipEndPointReceive.Port == bootpc &&
+                                        receive67Data[0] == 0x01 && receive67Data[1] == 0x01 && receive67Data[2] == 0x06
+                                        && receive67Data[3] == 0x00)
                                     {
-                                        receive67Data = udpRcvClients[0].Receive(ref ipEndPointReceive);
-                                        if (receive67Data.Length == 300 && ipEndPointReceive.Port == bootpc &&
-                                            receive67Data[0] == 0x01 && receive67Data[1] == 0x01 && receive67Data[2] == 0x06
-                                            && receive67Data[3] == 0x00)
+                                        byte[] receiveFwMarkByte =
+                                            DataTypeConversion.subBytes(receive67Data, 44, 64);
+                                        string receiveFwMark = DataTypeConversion
+                                            .ConvertHexToString(DataTypeConversion.ByteToHexStr(
+                                                receiveFwMarkByte))
+                                            .Replace("\0", "");
+                                        if (strFwMark != receiveFwMark)
                                         {
-                                            byte[] receiveFwMarkByte =
-                                                DataTypeConversion.subBytes(receive67Data, 44, 64);
-                                            string receiveFwMark = DataTypeConversion
-                                                .ConvertHexToString(DataTypeConversion.ByteToHexStr(
-                                                    receiveFwMarkByte))
-                                                .Replace("\0", "");
-                                            if (strFwMark != receiveFwMark)
-                                            {
-                                                IsSameFwMark = false;
-                                            }
+                                            IsSameFwMark = false;
+                                        }
 
-                                            if (IsSameFwMark)
-                                            {
-                                                lblFwDescript.Text = languageManager.AllLangFun("lang_msg_SendUpRequest");
+                                        if (IsSameFwMark)
+                                        {
+                                            lblFwDescript.Text = languageManager.AllLangFun("lang_msg_SendUpRequest");
 
-                                                receive67Data[0] = 0x02;
-                                                receive67Data[1] = 0x01;
-                                                receive67Data[2] = 0x06;
-                                                receive67Data[3] = 0x00;
-                                                DataTypeConversion.subBytes(receive67Data, 4, 4).CopyTo(receive67Data, 4);
+                                            receive67Data[0] = 0x02;
+                                            receive67Data[1] = 0x01;
+                                            receive67Data[2] = 0x06;
+                                            receive67Data[3] = 0x00;
+                                            DataTypeConversion.subBytes(receive67Data, 4, 4).CopyTo(receive67Data, 4);
 
-                                                byte[] ip1 = IPAddress.Parse(ReIP).GetAddressBytes();
-                                                byte[] ip2 = IPAddress.Parse(ReSvrIP).GetAddressBytes();
-                                                byte[] t1 = DataTypeConversion.HexStringToByteArray(
-                                                    DataTypeConversion.ConvertStringToHex(SourceFlie));
+                                            byte[] ip1 = IPAddress.Parse(ReIP).GetAddressBytes();
+                                            byte[] ip2 = IPAddress.Parse(ReSvrIP).GetAddressBytes();
+                                            byte[] t1 = DataTypeConversion.HexStringToByteArray(
+                                                DataTypeConversion.ConvertStringToHex(SourceFlie));
 
-                                                ip1.CopyTo(receive67Data, 16);
-                                                ip2.CopyTo(receive67Data, 20);
-                                                receiveFwMarkByte.CopyTo(receive67Data, 44);
-                                                t1.CopyTo(receive67Data, 108);
+                                            ip1.CopyTo(receive67Data, 16);
+                                            ip2.CopyTo(receive67Data, 20);
+                                            receiveFwMarkByte.CopyTo(receive67Data, 44);
+                                            t1.CopyTo(receive67Data, 108);
 
-                                                udpClients[1].Send(receive67Data, receive67Data.Length,
-                                                    new IPEndPoint(IPAddress.Parse(BroadcastIP), bootpc));
-                                            }
+                                            udpClients[1].Send(receive67Data, receive67Data.Length,
+                                                new IPEndPoint(IPAddress.Parse(BroadcastIP), bootpc));
                                         }
                                     }
-                                    else if (udpRcvClients[1].Available > 0)
+                                }
+                                else if (udpRcvClients[1].Available > 0)
+                                {
+                                    receive69Data = udpRcvClients[1].Receive(ref ipEndPointReceive);
+                                    if (receive69Data.Length == 21 && ipEndPointReceive.Port == tftpSendPort &&
+                                        ipEndPointReceive.Address.ToString() == ReIP &&
+                                        (receive69Data[0] == 0x00 || receive69Data[0] == 0x01))
                                     {
-                                        receive69Data = udpRcvClients[1].Receive(ref ipEndPointReceive);
-                                        if (receive69Data.Length == 21 && ipEndPointReceive.Port == tftpSendPort &&
-                                            ipEndPointReceive.Address.ToString() == ReIP &&
-                                            (receive69Data[0] == 0x00 || receive69Data[0] == 0x01))
+                                        string receiveFilename = DataTypeConversion
+                                            .ConvertHexToString(
+                                                DataTypeConversion.ByteToHexStr(
+                                                    DataTypeConversion.subBytes(receive69Data, 2, 13)))
+                                            .Replace("\0", "");
+                                        if (SourceFlie == receiveFilename)
                                         {
-                                            string receiveFilename = DataTypeConversion
+                                            string receivetransferMode = DataTypeConversion
                                                 .ConvertHexToString(
                                                     DataTypeConversion.ByteToHexStr(
-                                                        DataTypeConversion.subBytes(receive69Data, 2, 13)))
+                                                        DataTypeConversion.subBytes(receive69Data, 15, 6)))
                                                 .Replace("\0", "");
-                                            if (SourceFlie == receiveFilename)
+                                            if (octet == receivetransferMode)
                                             {
-                                                string receivetransferMode = DataTypeConversion
-                                                    .ConvertHexToString(
-                                                        DataTypeConversion.ByteToHexStr(
-                                                            DataTypeConversion.subBytes(receive69Data, 15, 6)))
-                                                    .Replace("\0", "");
-                                                if (octet == receivetransferMode)
-                                                {
-                                                    tmr_TmrOut.Enabled = false; //查询固件包成功
+                                                tmr_TmrOut.Enabled = false; //查询固件包成功
 
-                                                    Recount = 0;
+                                                Recount = 0;
 
-                                                    FwSendData(1);
-                                                }
+                                                FwSendData(1);
                                             }
                                         }
                                     }
-                                    else if (udpClients[2].Available > 0)
+                                }
+                                else if (udpClients[2].Available > 0)
+                                {
+                                    receive40300Data = udpClients[2].Receive(ref ipEndPointReceive);
+                                    if (receive40300Data.Length == 4 && ipEndPointReceive.Port == tftpSendPort 
+                                        && ipEndPointReceive.Address.ToString() == ReIP)
                                     {
-                                        receive40300Data = udpClients[2].Receive(ref ipEndPointReceive);
-                                        if (receive40300Data.Length == 4 && ipEndPointReceive.Port == tftpSendPort 
-                                            && ipEndPointReceive.Address.ToString() == ReIP)
+                                        tmr_TmrOut.Enabled = false;
+                                        if (receive40300Data[0] == 0 && receive40300Data[1] == 4)
                                         {
-                                            tmr_TmrOut.Enabled = false;
-                                            if (receive40300Data[0] == 0 && receive40300Data[1] == 4)
+                                            if (UpgradeIsEnd)
                                             {
-                                                if (UpgradeIsEnd)
+                                                //之前块的重复应答：最后一块尚未应答，继续等待
+                                                if (receive40300Data[2] * 256 + receive40300Data[3] != NowNum)
                                                 {
-                                                    //之前块的重复应答：最后一块尚未应答，继续等待
-                                                    if (receive40300Data[2] * 256 + receive40300Data[3] != NowNum)
-                                                    {
-                                                        tmr_TmrOut.Enabled = true;
-                                                        return;
-                                                    }
-                                                    lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpSuccess");
-                                                    btnFwUp.Enabled = true;
-                                                    btnExit.Enabled = true;
+                                                    tmr_TmrOut.Enabled = true;
+                                                    return;
                                                 }
-                                                else
-                                                {
-                                                    int NumEdu = receive40300Data[2] * 256 + receive40300Data[3];
-                                                    Recount = 0;
-                                                    FwSendData(NumEdu + 1);
-                                                }
+                                                lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpSuccess");
+                                                btnFwUp.Enabled = true;
+                                                btnExit.Enabled = true;
+                                            }
+                                            else
+                                            {
+                                                int NumEdu = receive40300Data[2] * 256 + receive40300Data[3];
+                                                Recount = 0;
+                                                FwSendData(NumEdu + 1);
                                             }
                                         }
                                     }
                                 }
                             }
-                            catch
-                            {
-                                btnExit.Enabled = true;
-                                btnFwUp.Enabled = true;
-                                tmr_TmrOut.Enabled = false;
-                                progressFwUp.Value = 0;
-                                lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpFail");
-                            }
-                        }));
-                    }
-                }
-                catch (InvalidOperationException)
-                {
-                    //判断之后窗口才关闭：句柄已销毁，循环随之结束
+                        }
+                        catch
+                        {
+                            btnExit.Enabled = true;
+                            btnFwUp.Enabled = true;
+                            tmr_TmrOut.Enabled = false;
+                            progressFwUp.Value = 0;
+                            lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpFail");
+                        }
+                    }));
                 }
             }
         }

@@ -312,7 +312,8 @@ namespace EthernetTool
                 udpClients[0].Send(dstMacBytes, dstMacBytes.Length, new IPEndPoint(IPAddress.Parse(BroadcastIP), 9));
                 if (udpFwReciveThread == null || udpFwReciveThread.IsAlive == false)
                 {
-                    udpFwReciveThread = new Thread(udpReceived)
+                    //判断之后窗口才关闭：BeginInvoke因句柄已销毁而抛出，线程随之结束
+                    udpFwReciveThread = new Thread(() => { try { udpReceived(); } catch (InvalidOperationException) { } })
                     {
                         IsBackground = true
                     };
@@ -396,124 +397,117 @@ namespace EthernetTool
             while (IsHandleCreated)
             {
                 Thread.Sleep(1);
-                try
+                if (IsHandleCreated)
                 {
-                    if (IsHandleCreated)
+                    this.BeginInvoke((Action)(() =>
                     {
-                        this.BeginInvoke((Action)(() =>
+                        try
                         {
-                            try
+                            if (udpClients.Count > 0)
                             {
-                                if (udpClients.Count > 0)
+                                IsSameFwMark = true;
+
+                                //67接收
+                                if (udpRcvClients[0].Available > 0)
                                 {
-                                    IsSameFwMark = true;
-
-                                    //67接收
-                                    if (udpRcvClients[0].Available > 0)
+                                    receive67Data = udpRcvClients[0].Receive(ref ipEndPointReceive);
+                                    if (receive67Data.Length == 300 && ipEndPointReceive.Port == bootpc)
                                     {
-                                        receive67Data = udpRcvClients[0].Receive(ref ipEndPointReceive);
-                                        if (receive67Data.Length == 300 && ipEndPointReceive.Port == bootpc)
+                                        if (receive67Data[0] == 0x01 && receive67Data[1] == 0x01 && receive67Data[2] == 0x06 && receive67Data[3] == 0x00)
                                         {
-                                            if (receive67Data[0] == 0x01 && receive67Data[1] == 0x01 && receive67Data[2] == 0x06 && receive67Data[3] == 0x00)
+                                            var suffix1 = DataTypeConversion.subBytes(receive67Data, 44, 64);
+                                            string fwMark = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(suffix1), null).Replace("\0", "");
+                                            if (strFwMark != fwMark)
                                             {
-                                                var suffix1 = DataTypeConversion.subBytes(receive67Data, 44, 64);
-                                                string fwMark = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(suffix1), null).Replace("\0", "");
-                                                if (strFwMark != fwMark)
-                                                {
-                                                    IsSameFwMark = false;
-                                                }
-                                                if (IsSameFwMark)
-                                                {
-                                                    lblFwDescript.Text = languageManager.AllLangFun("lang_msg_SendUpRequest");
-                                                    receive67Data[0] = 0x02;
-                                                    receive67Data[1] = 0x01;
-                                                    receive67Data[2] = 0x06;
-                                                    receive67Data[3] = 0x00;
-                                                    var suffix3 = DataTypeConversion.subBytes(receive67Data, 4, 4);
-                                                    suffix3.CopyTo(receive67Data, 4);
-                                                    byte[] suffix4 = IPAddress.Parse(ReIP).GetAddressBytes();
-                                                    byte[] suffix5 = IPAddress.Parse(ReSvrIP).GetAddressBytes();
-                                                    byte[] suffix6 = DataTypeConversion.HexStringToByteArray(DataTypeConversion.ConvertStringToHex(SourceFlie, null));
+                                                IsSameFwMark = false;
+                                            }
+                                            if (IsSameFwMark)
+                                            {
+                                                lblFwDescript.Text = languageManager.AllLangFun("lang_msg_SendUpRequest");
+                                                receive67Data[0] = 0x02;
+                                                receive67Data[1] = 0x01;
+                                                receive67Data[2] = 0x06;
+                                                receive67Data[3] = 0x00;
+                                                var suffix3 = DataTypeConversion.subBytes(receive67Data, 4, 4);
+                                                suffix3.CopyTo(receive67Data, 4);
+                                                byte[] suffix4 = IPAddress.Parse(ReIP).GetAddressBytes();
+                                                byte[] suffix5 = IPAddress.Parse(ReSvrIP).GetAddressBytes();
+                                                byte[] suffix6 = DataTypeConversion.HexStringToByteArray(DataTypeConversion.ConvertStringToHex(SourceFlie, null));
 
 
-                                                    suffix4.CopyTo(receive67Data, 16);
-                                                    suffix5.CopyTo(receive67Data, 20);
-                                                    suffix1.CopyTo(receive67Data, 44);
-                                                    suffix6.CopyTo(receive67Data, 108);
-                                                    udpClients[1].Send(receive67Data, receive67Data.Length, new IPEndPoint(IPAddress.Parse(BroadcastIP), bootpc));
+                                                suffix4.CopyTo(receive67Data, 16);
+                                                suffix5.CopyTo(receive67Data, 20);
+                                                suffix1.CopyTo(receive67Data, 44);
+                                                suffix6.CopyTo(receive67Data, 108);
+                                                udpClients[1].Send(receive67Data, receive67Data.Length, new IPEndPoint(IPAddress.Parse(BroadcastIP), bootpc));
 
-                                                }
                                             }
                                         }
-                                    }//69这里接收到数据
-                                    else if (udpRcvClients[1].Available > 0)
+                                    }
+                                }//69这里接收到数据
+                                else if (udpRcvClients[1].Available > 0)
+                                {
+                                    receive69Data = udpRcvClients[1].Receive(ref ipEndPointReceive);
+                                    if (receive69Data.Length == 21 && ipEndPointReceive.Port == tftpSendPort && ipEndPointReceive.Address.ToString() == ReIP)
                                     {
-                                        receive69Data = udpRcvClients[1].Receive(ref ipEndPointReceive);
-                                        if (receive69Data.Length == 21 && ipEndPointReceive.Port == tftpSendPort && ipEndPointReceive.Address.ToString() == ReIP)
+                                        if (receive69Data[0] == 0 || receive69Data[0] == 1)
                                         {
-                                            if (receive69Data[0] == 0 || receive69Data[0] == 1)
+                                            var suffix1 = DataTypeConversion.subBytes(receive69Data, 2, 13);
+                                            string sourceFlie = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(suffix1), null).Replace("\0", "");
+                                            if (SourceFlie == sourceFlie)
                                             {
-                                                var suffix1 = DataTypeConversion.subBytes(receive69Data, 2, 13);
-                                                string sourceFlie = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(suffix1), null).Replace("\0", "");
-                                                if (SourceFlie == sourceFlie)
+                                                var suffix2 = DataTypeConversion.subBytes(receive69Data, 15, 6);
+                                                string mode = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(suffix2), null).Replace("\0", "");
+                                                if (octet == mode)
                                                 {
-                                                    var suffix2 = DataTypeConversion.subBytes(receive69Data, 15, 6);
-                                                    string mode = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(suffix2), null).Replace("\0", "");
-                                                    if (octet == mode)
-                                                    {
-                                                        tmr_TmrOut.Enabled = false;
-                                                        Recount = 0;
-                                                        FwSendData(1);
-                                                    }
-                                                }
-                                            }
-                                        }
-                                    }//40300这里接收到数据
-                                    else if (udpClients[2].Available > 0)
-                                    {
-                                        receive40300Data = udpClients[2].Receive(ref ipEndPointReceive);
-                                        if (receive40300Data.Length == 4 && ipEndPointReceive.Port == tftpSendPort && ipEndPointReceive.Address.ToString() == ReIP)
-                                        {
-                                            tmr_TmrOut.Enabled = false;
-                                            if (receive40300Data[0] == 0 && receive40300Data[1] == 4)
-                                            {
-                                                if (UpgradeIsEnd)
-                                                {
-                                                    //之前块的重复应答：最后一块尚未应答，继续等待
-                                                    if (receive40300Data[2] * 256 + receive40300Data[3] != NowNum)
-                                                    {
-                                                        tmr_TmrOut.Enabled = true;
-                                                        return;
-                                                    }
-                                                    lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpSuccess");
-                                                    btnFwUp.Enabled = true;
-                                                    btnExit.Enabled = true;
-                                                }
-                                                else
-                                                {
-                                                    int num = receive40300Data[2] * 256 + receive40300Data[3];
+                                                    tmr_TmrOut.Enabled = false;
                                                     Recount = 0;
-                                                    FwSendData(num + 1);
+                                                    FwSendData(1);
                                                 }
+                                            }
+                                        }
+                                    }
+                                }//40300这里接收到数据
+                                else if (udpClients[2].Available > 0)
+                                {
+                                    receive40300Data = udpClients[2].Receive(ref ipEndPointReceive);
+                                    if (receive40300Data.Length == 4 && ipEndPointReceive.Port == tftpSendPort && ipEndPointReceive.Address.ToString() == ReIP)
+                                    {
+                                        tmr_TmrOut.Enabled = false;
+                                        if (receive40300Data[0] == 0 && receive40300Data[1] == 4)
+                                        {
+                                            if (UpgradeIsEnd)
+                                            {
+                                                //之前块的重复应答：最后一块尚未应答，继续等待
+                                                if (receive40300Data[2] * 256 + receive40300Data[3] != NowNum)
+                                                {
+                                                    tmr_TmrOut.Enabled = true;
+                                                    return;
+                                                }
+                                                lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpSuccess");
+                                                btnFwUp.Enabled = true;
+                                                btnExit.Enabled = true;
+                                            }
+                                            else
+                                            {
+                                                int num = receive40300Data[2] * 256 + receive40300Data[3];
+                                                Recount = 0;
+                                                FwSendData(num + 1);
                                             }
                                         }
                                     }
                                 }
                             }
-                            catch
-                            {
-                                btnExit.Enabled = true;
-                                btnFwUp.Enabled = true;
-                                tmr_TmrOut.Enabled = false;
-                                progressFwUp.Value = 0;
-                                lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpFail");
-                            }
-                        }));
-                    }
-                }
-                catch (InvalidOperationException)
-                {
-                    //判断之后窗口才关闭：句柄已销毁，循环随之结束
+                        }
+                        catch
+                        {
+                            btnExit.Enabled = true;
+                            btnFwUp.Enabled = true;
+                            tmr_TmrOut.Enabled = false;
+                            progressFwUp.Value = 0;
+                            lblFwDescript.Text = languageManager.AllLangFun("lang_msg_UpFail");
+                        }
+                    }));
                 }
             }
         }
