@@ -51,8 +51,7 @@ namespace EthernetTool
                 if (openFileDlgAll.ShowDialog() == DialogResult.OK)
                 {
                     MainForm.configHelper.SaveFwPathConfigAsync(openFileDlgAll.FileName);
-                    string filePath = openFileDlgAll.FileName;
-                    txtFw.Text = filePath;
+                    txtFw.Text = openFileDlgAll.FileName;
                 }
             }
             catch (Exception ex)
@@ -64,12 +63,12 @@ namespace EthernetTool
         private void UIlanguageChange()
         {
             Text = languageManager.AllLangFun("lang_commFwUP"); 
-            gpGoalChoice.Text = languageManager.AllLangFun("lang_gpGoalChoice"); ;
+            gpGoalChoice.Text = languageManager.AllLangFun("lang_gpGoalChoice");
             lblDesIPAddr.Text = languageManager.AllLangFun("lang_lblDesIPAddr"); 
-            lblDesMACAddr.Text = languageManager.AllLangFun("lang_lblDesMACAddr"); ;
+            lblDesMACAddr.Text = languageManager.AllLangFun("lang_lblDesMACAddr");
             lblLocalIPAddr.Text = languageManager.AllLangFun("lang_lblLocalIPAddr");
             grpFwChoice.Text = languageManager.AllLangFun("lang_grpFwChoice");
-            btnFwUp.Text = languageManager.AllLangFun("lang_commFwUP"); ;
+            btnFwUp.Text = languageManager.AllLangFun("lang_commFwUP");
             btnExit.Text = languageManager.AllLangFun("lang_btnExit");
             label1.Text = languageManager.AllLangFun("lang_Upgrade_Hint");
         }
@@ -254,7 +253,7 @@ namespace EthernetTool
                 }
                 else
                 {
-                    double Per = (double)num / (double)(binData.Length / 512) * 100;
+                    double Per = (double)num / (binData.Length / 512) * 100;
                     progressFwUp.Value = (int)Per;
                     lblFwDescript.Text = languageManager.AllLangFun("lang_msg_Uping") + Per.ToString().Split('.')[0] + "%";
                 }
@@ -344,7 +343,7 @@ namespace EthernetTool
                                             if (UpgradeIsEnd)
                                             {
                                                 //之前块的重复应答：最后一块尚未应答，继续等待
-                                                if (receive40300Data[2] * 16 * 16 + receive40300Data[3] != NowNum)
+                                                if (receive40300Data[2] * 256 + receive40300Data[3] != NowNum)
                                                 {
                                                     tmr_TmrOut.Enabled = true;
                                                     return;
@@ -355,7 +354,7 @@ namespace EthernetTool
                                             }
                                             else
                                             {
-                                                int num = receive40300Data[2] * 16 * 16 + receive40300Data[3];
+                                                int num = receive40300Data[2] * 256 + receive40300Data[3];
                                                 Recount = 0;
                                                 FwSendData(num + 1);
                                             }

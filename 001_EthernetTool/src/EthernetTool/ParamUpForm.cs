@@ -80,19 +80,19 @@ namespace EthernetTool
         {
             try
             {
-                FolderBrowserDialog dialog3 = new FolderBrowserDialog
+                FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog
                 {
                     Description =languageManager.AllLangFun("lang_msg_SelectFolder"),
                     SelectedPath = txtFw.Text
                 };
-                if (dialog3.ShowDialog() == DialogResult.OK)
+                if (folderBrowserDialog.ShowDialog() == DialogResult.OK)
                 {
-                    if (Path.GetFileName(dialog3.SelectedPath)!= "user_para")
+                    if (Path.GetFileName(folderBrowserDialog.SelectedPath)!= "user_para")
                     {
                         MessageBox.Show(string.Format(languageManager.AllLangFun("lang_msg_selectUserFile"), "user_para"));
                         return;
                     }
-                    var dirs = Directory.GetDirectories(dialog3.SelectedPath);
+                    var dirs = Directory.GetDirectories(folderBrowserDialog.SelectedPath);
                     bool containsUserFile = false;
                     foreach (string dir in dirs)
                     {
@@ -112,9 +112,8 @@ namespace EthernetTool
                         return;
                     }
 
-                    MainForm.configHelper.SaveParamPathConfigAsync(dialog3.SelectedPath);
-                   var FileName= dialog3.SelectedPath;
-                    txtFw.Text = FileName;
+                    MainForm.configHelper.SaveParamPathConfigAsync(folderBrowserDialog.SelectedPath);
+                    txtFw.Text = folderBrowserDialog.SelectedPath;
                 }
             }
             catch (Exception exception)
@@ -141,7 +140,7 @@ namespace EthernetTool
         }
 
 
-        private void FwUpForm_Load(object sender, EventArgs e)
+        private void ParamUpForm_Load(object sender, EventArgs e)
         {
             //修改界面语言
             UIlanguageChange();
@@ -180,9 +179,9 @@ namespace EthernetTool
         {
             try
             {
-                for (int i1 = 0; i1 < udpClients.Count; i1++)
+                for (int i = 0; i < udpClients.Count; i++)
                 {
-                    udpClients[i1].Close();
+                    udpClients[i].Close();
                 }
                 udpClients.Clear();
                 for (int i = 0; i < udpRcvClients.Count; i++)
@@ -272,12 +271,12 @@ namespace EthernetTool
                     Firmware_Type = 2
                 };
                 string jsonStr = JsonConvert.SerializeObject(binJson);
-                byte[] bsonBytes = System.Text.Encoding.Default.GetBytes(jsonStr);
+                byte[] jsonBytes = Encoding.Default.GetBytes(jsonStr);
                 byte[] data = new byte[4096 + fwBytes.Length];
-                Array.Copy(bsonBytes, 0, data, 0, bsonBytes.Length);
+                Array.Copy(jsonBytes, 0, data, 0, jsonBytes.Length);
                 Array.Copy(fwBytes, 0, data, 4096, fwBytes.Length);
                 byte[] encodeData = DataTypeConversion.Encrypt(data);
-                byte[] flagBytes = System.Text.Encoding.Default.GetBytes(CommanMethod.Flag);
+                byte[] flagBytes = Encoding.Default.GetBytes(CommanMethod.Flag);
                 binData = new byte[encodeData.Length + flagBytes.Length];
 
                 Array.Copy(flagBytes, binData, flagBytes.Length);
@@ -290,8 +289,8 @@ namespace EthernetTool
                 }
  
 
-                byte[] data1 = DataTypeConversion.subBytes(binData, 0, 4);
-                strFwMark = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(data1), null);
+                byte[] fwMarkBytes = DataTypeConversion.subBytes(binData, 0, 4);
+                strFwMark = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(fwMarkBytes), null);
                 if (binData.Length % 512 == 0)
                     SumNum = binData.Length / 512;
                 else
@@ -305,11 +304,11 @@ namespace EthernetTool
                 lblFwDescript.Text = languageManager.AllLangFun("lang_msg_searchUpDe");
                 byte[] dstMacBytes = new byte[30];
                 for (int i = 0; i < 6; i++)
-                    dstMacBytes[i] = Convert.ToByte(170);
-                byte[] bytes3 = DataTypeConversion.HexStringToByteArray(ReMac);
+                    dstMacBytes[i] = 0xAA;
+                byte[] macBytes = DataTypeConversion.HexStringToByteArray(ReMac);
                 for (int i = 1; i <= 4; i++)
-                    bytes3.CopyTo(dstMacBytes, i * 6);
-                udpClients[0].Send(dstMacBytes, dstMacBytes.Length, new IPEndPoint(IPAddress.Parse(BroadcastIP), 9));
+                    macBytes.CopyTo(dstMacBytes, i * 6);
+                udpClients[0].Send(dstMacBytes, dstMacBytes.Length, new IPEndPoint(IPAddress.Parse(BroadcastIP), discard));
                 if (udpFwReciveThread == null || udpFwReciveThread.IsAlive == false)
                 {
                     //判断之后窗口才关闭：BeginInvoke因句柄已销毁而抛出，线程随之结束
@@ -340,22 +339,22 @@ namespace EthernetTool
             try
             {
                 NowNum = num;
-                byte[] bytes1 = new byte[2];
-                bytes1[0] = Convert.ToByte(0);
-                bytes1[1] = Convert.ToByte(3);
-                byte[] bytes2 = BitConverter.GetBytes((num) / 256);
-                byte[] bytes3 = BitConverter.GetBytes((num) % 256);
+                byte[] head = new byte[2];
+                head[0] = 0;
+                head[1] = 3;
+                byte[] number = BitConverter.GetBytes(num / 256);
+                byte[] number2 = BitConverter.GetBytes(num % 256);
                 int len;
-                int i = ((num) - 1) * 512 + 4;
-                if (i + 512 > binData.Length)
-                    len = binData.Length - i;
+                int offset = (num - 1) * 512 + 4;
+                if (offset + 512 > binData.Length)
+                    len = binData.Length - offset;
                 else
                     len = 512;
                 byte[] bytes = new byte[len + 4];
-                bytes1.CopyTo(bytes, 0);
-                bytes[2] = bytes2[0];
-                bytes[3] = bytes3[0];
-                var data = DataTypeConversion.subBytes(binData, i, len);
+                head.CopyTo(bytes, 0);
+                bytes[2] = number[0];
+                bytes[3] = number2[0];
+                var data = DataTypeConversion.subBytes(binData, offset, len);
                 data.CopyTo(bytes, 4);
 
                 if (len < 512)
@@ -366,10 +365,10 @@ namespace EthernetTool
                 }
                 else
                 {
-                    double intvalue = (double)num / (double)(binData.Length / 512) * 100;
-                    progressFwUp.Value = (int)intvalue;
+                    double per = (double)num / (binData.Length / 512) * 100;
+                    progressFwUp.Value = (int)per;
                     lblFwDescript.Text = languageManager.AllLangFun("lang_msg_Uping") +
-                    intvalue.ToString().Split('.')[0] + "%";
+                    per.ToString().Split('.')[0] + "%";
                 }
                 udpClients[2].Send(bytes, bytes.Length, new IPEndPoint(IPAddress.Parse(ReIP), tftpSendPort));
 
@@ -415,8 +414,8 @@ namespace EthernetTool
                                     {
                                         if (receive67Data[0] == 0x01 && receive67Data[1] == 0x01 && receive67Data[2] == 0x06 && receive67Data[3] == 0x00)
                                         {
-                                            var suffix1 = DataTypeConversion.subBytes(receive67Data, 44, 64);
-                                            string fwMark = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(suffix1), null).Replace("\0", "");
+                                            var byUpgradeFwMark = DataTypeConversion.subBytes(receive67Data, 44, 64);
+                                            string fwMark = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(byUpgradeFwMark), null).Replace("\0", "");
                                             if (strFwMark != fwMark)
                                             {
                                                 IsSameFwMark = false;
@@ -428,17 +427,16 @@ namespace EthernetTool
                                                 receive67Data[1] = 0x01;
                                                 receive67Data[2] = 0x06;
                                                 receive67Data[3] = 0x00;
-                                                var suffix3 = DataTypeConversion.subBytes(receive67Data, 4, 4);
-                                                suffix3.CopyTo(receive67Data, 4);
-                                                byte[] suffix4 = IPAddress.Parse(ReIP).GetAddressBytes();
-                                                byte[] suffix5 = IPAddress.Parse(ReSvrIP).GetAddressBytes();
-                                                byte[] suffix6 = DataTypeConversion.HexStringToByteArray(DataTypeConversion.ConvertStringToHex(SourceFlie, null));
+                                                DataTypeConversion.subBytes(receive67Data, 4, 4).CopyTo(receive67Data, 4);
+                                                byte[] byFwIP = IPAddress.Parse(ReIP).GetAddressBytes();
+                                                byte[] bySvrIP = IPAddress.Parse(ReSvrIP).GetAddressBytes();
+                                                byte[] bySourceFlie = DataTypeConversion.HexStringToByteArray(DataTypeConversion.ConvertStringToHex(SourceFlie, null));
 
 
-                                                suffix4.CopyTo(receive67Data, 16);
-                                                suffix5.CopyTo(receive67Data, 20);
-                                                suffix1.CopyTo(receive67Data, 44);
-                                                suffix6.CopyTo(receive67Data, 108);
+                                                byFwIP.CopyTo(receive67Data, 16);
+                                                bySvrIP.CopyTo(receive67Data, 20);
+                                                byUpgradeFwMark.CopyTo(receive67Data, 44);
+                                                bySourceFlie.CopyTo(receive67Data, 108);
                                                 udpClients[1].Send(receive67Data, receive67Data.Length, new IPEndPoint(IPAddress.Parse(BroadcastIP), bootpc));
 
                                             }
@@ -452,12 +450,12 @@ namespace EthernetTool
                                     {
                                         if (receive69Data[0] == 0 || receive69Data[0] == 1)
                                         {
-                                            var suffix1 = DataTypeConversion.subBytes(receive69Data, 2, 13);
-                                            string sourceFlie = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(suffix1), null).Replace("\0", "");
-                                            if (SourceFlie == sourceFlie)
+                                            var fileNameBytes = DataTypeConversion.subBytes(receive69Data, 2, 13);
+                                            string fileName = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(fileNameBytes), null).Replace("\0", "");
+                                            if (SourceFlie == fileName)
                                             {
-                                                var suffix2 = DataTypeConversion.subBytes(receive69Data, 15, 6);
-                                                string mode = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(suffix2), null).Replace("\0", "");
+                                                var modeBytes = DataTypeConversion.subBytes(receive69Data, 15, 6);
+                                                string mode = DataTypeConversion.ConvertHexToString(DataTypeConversion.ByteToHexStr(modeBytes), null).Replace("\0", "");
                                                 if (octet == mode)
                                                 {
                                                     tmr_TmrOut.Enabled = false;
@@ -513,11 +511,11 @@ namespace EthernetTool
         }
         #endregion
 
-        private void FwUpForm_SizeChanged(object sender, EventArgs e)
+        private void ParamUpForm_SizeChanged(object sender, EventArgs e)
         {
         }
 
-        private void FwUpForm_FormClosed(object sender, FormClosedEventArgs e)
+        private void ParamUpForm_FormClosed(object sender, FormClosedEventArgs e)
         {
             for (int i = 0; i < udpRcvClients.Count; i++)
             {
@@ -787,9 +785,9 @@ namespace EthernetTool
             this.Name = "ParamUpForm";
             this.StartPosition = FormStartPosition.CenterParent;
             this.Text = "固件升级";
-            this.FormClosed += new FormClosedEventHandler(this.FwUpForm_FormClosed);
-            this.Load += new EventHandler(this.FwUpForm_Load);
-            this.SizeChanged += new EventHandler(this.FwUpForm_SizeChanged);
+            this.FormClosed += new FormClosedEventHandler(this.ParamUpForm_FormClosed);
+            this.Load += new EventHandler(this.ParamUpForm_Load);
+            this.SizeChanged += new EventHandler(this.ParamUpForm_SizeChanged);
             this.gpGoalChoice.ResumeLayout(false);
             this.gpGoalChoice.PerformLayout();
             this.grpFwChoice.ResumeLayout(false);

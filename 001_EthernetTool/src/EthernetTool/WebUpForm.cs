@@ -87,8 +87,7 @@ namespace EthernetTool
                     }
 
                     MainForm.configHelper.SaveWebPathConfigAsync(folderBrowserDialog.SelectedPath);
-                    var str = folderBrowserDialog.SelectedPath;
-                    txtFw.Text = str;
+                    txtFw.Text = folderBrowserDialog.SelectedPath;
                 }
             }
             catch (Exception ex)
@@ -250,26 +249,26 @@ namespace EthernetTool
                     Image_Addr = CommanMethod.User_Web_Add,
                     Firmware_Type = 1
                 });
-                byte[] temp1 = Encoding.Default.GetBytes(BinHead);
+                byte[] jsonBytes = Encoding.Default.GetBytes(BinHead);
 
-                byte[] temp = new byte[4096 + bin.Length];
-                Array.Copy(temp1, 0, temp, 0, temp1.Length);
-                Array.Copy(bin, 0, temp, 4096, bin.Length);
+                byte[] data = new byte[4096 + bin.Length];
+                Array.Copy(jsonBytes, 0, data, 0, jsonBytes.Length);
+                Array.Copy(bin, 0, data, 4096, bin.Length);
 
 
-                byte[] encryptionData = DataTypeConversion.Encrypt(temp);
+                byte[] encryptionData = DataTypeConversion.Encrypt(data);
 
-                byte[] t1 = Encoding.Default.GetBytes(CommanMethod.Flag);
+                byte[] flagBytes = Encoding.Default.GetBytes(CommanMethod.Flag);
 
-                binData = new byte[encryptionData.Length + t1.Length];
+                binData = new byte[encryptionData.Length + flagBytes.Length];
 
-                Array.Copy(t1, binData, t1.Length);
-                Array.Copy(encryptionData, 0, binData, t1.Length, encryptionData.Length);
+                Array.Copy(flagBytes, binData, flagBytes.Length);
+                Array.Copy(encryptionData, 0, binData, flagBytes.Length, encryptionData.Length);
 
                 if (udpRcvClients.Count == 0)
                 {
-                    udpRcvClients.Add(new UdpClient(new IPEndPoint(IPAddress.Any, 67)));
-                    udpRcvClients.Add(new UdpClient(new IPEndPoint(IPAddress.Parse(ReSvrIP), 69)));
+                    udpRcvClients.Add(new UdpClient(new IPEndPoint(IPAddress.Any, bootps)));
+                    udpRcvClients.Add(new UdpClient(new IPEndPoint(IPAddress.Parse(ReSvrIP), tftpPort)));
                 }
 
                 byte[] FwMarkByte = DataTypeConversion.subBytes(binData, 0, 4);
@@ -286,8 +285,8 @@ namespace EthernetTool
                 tmr_TmrOut.Interval = 10000;
                 tmr_TmrOut.Enabled = true;
 
-                udpClients.Add(new UdpClient(new IPEndPoint(IPAddress.Parse(ReSvrIP), 9)));
-                udpClients.Add(new UdpClient(new IPEndPoint(IPAddress.Parse(ReSvrIP), 67)));
+                udpClients.Add(new UdpClient(new IPEndPoint(IPAddress.Parse(ReSvrIP), discard)));
+                udpClients.Add(new UdpClient(new IPEndPoint(IPAddress.Parse(ReSvrIP), bootps)));
                 udpClients.Add(new UdpClient(new IPEndPoint(IPAddress.Parse(ReSvrIP), 40300)));
 
                 lblFwDescript.Text = languageManager.AllLangFun("lang_msg_searchUpDe");
@@ -305,7 +304,7 @@ namespace EthernetTool
                     desMAC.CopyTo(tftpMesRq, i * 6);
                 }
 
-                udpClients[0].Send(tftpMesRq, tftpMesRq.Length, new IPEndPoint(IPAddress.Parse(BroadcastIP), 9));
+                udpClients[0].Send(tftpMesRq, tftpMesRq.Length, new IPEndPoint(IPAddress.Parse(BroadcastIP), discard));
 
                 if (udpFwReciveThread == null || ! udpFwReciveThread.IsAlive)
                 {
@@ -375,7 +374,7 @@ namespace EthernetTool
                 }
                 else
                 {
-                    double per = ((double) num) / ((double) (binData.Length / 512)) * 100;
+                    double per = (double)num / (binData.Length / 512) * 100;
                     progressFwUp.Value = (int) per;
                     lblFwDescript.Text = languageManager.AllLangFun("lang_msg_Uping") +
                                          per.ToString().Split('.')[0] + "%";
@@ -400,7 +399,7 @@ namespace EthernetTool
             byte[] receive67Data = null;
             byte[] receive69Data = null;
             byte[] receive40300Data = null;
-            Boolean IsSameFwMark = true;
+            bool IsSameFwMark = true;
 
 
             //窗口关闭后句柄销毁，接收线程随之结束
@@ -444,15 +443,15 @@ namespace EthernetTool
                                             receive67Data[3] = 0x00;
                                             DataTypeConversion.subBytes(receive67Data, 4, 4).CopyTo(receive67Data, 4);
 
-                                            byte[] ip1 = IPAddress.Parse(ReIP).GetAddressBytes();
-                                            byte[] ip2 = IPAddress.Parse(ReSvrIP).GetAddressBytes();
-                                            byte[] t1 = DataTypeConversion.HexStringToByteArray(
+                                            byte[] byFwIP = IPAddress.Parse(ReIP).GetAddressBytes();
+                                            byte[] bySvrIP = IPAddress.Parse(ReSvrIP).GetAddressBytes();
+                                            byte[] bySourceFlie = DataTypeConversion.HexStringToByteArray(
                                                 DataTypeConversion.ConvertStringToHex(SourceFlie));
 
-                                            ip1.CopyTo(receive67Data, 16);
-                                            ip2.CopyTo(receive67Data, 20);
+                                            byFwIP.CopyTo(receive67Data, 16);
+                                            bySvrIP.CopyTo(receive67Data, 20);
                                             receiveFwMarkByte.CopyTo(receive67Data, 44);
-                                            t1.CopyTo(receive67Data, 108);
+                                            bySourceFlie.CopyTo(receive67Data, 108);
 
                                             udpClients[1].Send(receive67Data, receive67Data.Length,
                                                 new IPEndPoint(IPAddress.Parse(BroadcastIP), bootpc));
@@ -512,9 +511,9 @@ namespace EthernetTool
                                             }
                                             else
                                             {
-                                                int NumEdu = receive40300Data[2] * 256 + receive40300Data[3];
+                                                int num = receive40300Data[2] * 256 + receive40300Data[3];
                                                 Recount = 0;
-                                                FwSendData(NumEdu + 1);
+                                                FwSendData(num + 1);
                                             }
                                         }
                                     }
