@@ -473,7 +473,7 @@ namespace EthernetTool
             this.MainMenuStrip = this.toolStrip1;
             this.Name = "MainForm";
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.MainForm_FormClosed);
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.MainForm_Load);
             this.SizeChanged += new System.EventHandler(this.MainForm_SizeChanged);
             this.sc_main.Panel1.ResumeLayout(false);
             this.sc_main.Panel2.ResumeLayout(false);

@@ -33,7 +33,7 @@ namespace EthernetTool
 {
     public partial class MainForm : Form
     {
-        public static EthernetTool.Commn.SerilogWrapper serilogWrapper;
+        public static SerilogWrapper serilogWrapper;
         public static int BroadcastPort = 1901;
         public static List<AdapterInfo> adapterInfos = new List<AdapterInfo>();
         public string currentNetDescription = "";
@@ -77,7 +77,7 @@ namespace EthernetTool
             broadcastManager = new BroadcastManager();
             udpSocketDeviceManager = new UdpSocketDeviceManager();
         }
-        private void Form1_Load(object sender, EventArgs e)
+        private void MainForm_Load(object sender, EventArgs e)
         {
             UIinit();
 
@@ -96,42 +96,42 @@ namespace EthernetTool
             var path = Application.StartupPath;
             if (!Directory.Exists(Path.Combine(path, "Lib")))
             {
-                EthernetTool.Commn.DataTypeConversion.DeCompressionFile(EthernetTool.Commn.DataTypeConversion.LoadResource("Resources.Lib.rar"), path, "");
+                DataTypeConversion.DeCompressionFile(DataTypeConversion.LoadResource("Resources.Lib.rar"), path, "");
             }
             else
             {
                 if (!File.Exists(Path.Combine(path, "Lib", "os.py")))
                 {
 
-                    EthernetTool.Commn.DataTypeConversion.DeCompressionFile(EthernetTool.Commn.DataTypeConversion.LoadResource("Resources.Lib.rar"), path, "");
+                    DataTypeConversion.DeCompressionFile(DataTypeConversion.LoadResource("Resources.Lib.rar"), path, "");
 
                 }
             }
             if (!File.Exists(Path.Combine(Application.StartupPath, "mkromfs_web.py")))
             {
-                Stream chromeBrowser = EthernetTool.Commn.DataTypeConversion.LoadResource("Resources.mkromfs_web.py");
-                byte[] bytes = new byte[(int)chromeBrowser.Length];
-                chromeBrowser.Read(bytes, 0, (int)chromeBrowser.Length);
+                Stream stream = DataTypeConversion.LoadResource("Resources.mkromfs_web.py");
+                byte[] bytes = new byte[(int)stream.Length];
+                stream.Read(bytes, 0, (int)stream.Length);
                 using (FileStream fs = new FileStream(Path.Combine(Application.StartupPath, "mkromfs_web.py"), FileMode.Create))
                 {
                     fs.Write(bytes, 0, bytes.Length);
                     fs.Flush();
                     fs.Close();
                 }
-                chromeBrowser.Close();
+                stream.Close();
             }
             if (!File.Exists(Path.Combine(Application.StartupPath, "fs_gzip.py")))
             {
-                Stream chromeBrowser = EthernetTool.Commn.DataTypeConversion.LoadResource("Resources.fs_gzip.py");
-                byte[] bytes = new byte[(int)chromeBrowser.Length];
-                chromeBrowser.Read(bytes, 0, (int)chromeBrowser.Length);
+                Stream stream = DataTypeConversion.LoadResource("Resources.fs_gzip.py");
+                byte[] bytes = new byte[(int)stream.Length];
+                stream.Read(bytes, 0, (int)stream.Length);
                 using (FileStream fs = new FileStream(Path.Combine(Application.StartupPath, "fs_gzip.py"), FileMode.Create))
                 {
                     fs.Write(bytes, 0, bytes.Length);
                     fs.Flush();
                     fs.Close();
                 }
-                chromeBrowser.Close();
+                stream.Close();
             }
             try
             {
@@ -246,15 +246,15 @@ namespace EthernetTool
         {
             if (zhFlag)
             {
-                img_ad.ErrorImage = EthernetTool.Properties.Resources.logo_lanse;
-                img_ad.Image = EthernetTool.Properties.Resources.logo_lanse;
+                img_ad.ErrorImage = Properties.Resources.logo_lanse;
+                img_ad.Image = Properties.Resources.logo_lanse;
                 img_ad.Tag = "https://www.vendor.example/";
 
             }
             else
             {
-                img_ad.ErrorImage = EthernetTool.Properties.Resources.logo_big;
-                img_ad.Image = EthernetTool.Properties.Resources.logo_big;
+                img_ad.ErrorImage = Properties.Resources.logo_big;
+                img_ad.Image = Properties.Resources.logo_big;
                 img_ad.Tag = "https://www.vendor-global.example/";
             }
         }
@@ -280,20 +280,19 @@ namespace EthernetTool
             {
                 ToolStripMenuItem item = new ToolStripMenuItem();
                 item.Text = dev.Description;
-               ToolStripMenuItem toolStripMenu = item;
                 if (NetCardName == dev.Description)
                 {
-                    toolStripMenu.Checked = true;
+                    item.Checked = true;
                 }
                 else
                 {
                     if (adapterInfos.Count == 1)
                     {
-                        toolStripMenu.Checked = true;
+                        item.Checked = true;
                     }
                 }
-                toolStripMenu.Click += new EventHandler(contextMenuStrip1_ItemClick);
-                toStripMChoicNet.DropDownItems.Add(toolStripMenu);
+                item.Click += new EventHandler(contextMenuStrip1_ItemClick);
+                toStripMChoicNet.DropDownItems.Add(item);
             }
         }
         /// <summary>
@@ -346,7 +345,7 @@ namespace EthernetTool
                 ipEndPointReceive = new IPEndPoint(IPAddress.Any, BroadcastPort);
                 AdaptersHelper.GetARPResult();
 
-                serilogWrapper = new EthernetTool.Commn.SerilogWrapper();
+                serilogWrapper = new SerilogWrapper();
                 Cef.EnableHighDPISupport();
                 Cef.ExecuteProcess();
                 string path = Path.Combine(Directory.GetCurrentDirectory(), "CacheFile");
@@ -381,14 +380,14 @@ namespace EthernetTool
 
                 chromeBrowser = new ChromiumWebBrowser("");
                 this.panel3.Controls.Add(chromeBrowser);
-                chromeBrowser.Dock = System.Windows.Forms.DockStyle.Fill;
-                chromeBrowser.RequestHandler = new EthernetTool.cefSharp.RequestEventHandler(statusLabel);
+                chromeBrowser.Dock = DockStyle.Fill;
+                chromeBrowser.RequestHandler = new RequestEventHandler(statusLabel);
                 chromeBrowser.JsDialogHandler = new JsDialogHandler(statusLabel);
                 chromeBrowser.FrameLoadStart += ChromeBrowser_FrameLoadStart;
                 chromeBrowser.FrameLoadEnd += ChromeBrowser_FrameLoadEnd;
                 chromeBrowser.LoadingStateChanged += OnBrowserLoadingStateChanged;
                 chromeBrowser.StatusMessage += OnBrowserStatusMessage;
-                chromeBrowser.DownloadHandler = new EthernetTool.cefSharp.EventArgs.DownloadHandler();
+                chromeBrowser.DownloadHandler = new DownloadHandler();
                 
             }
             catch (Exception ex)
@@ -529,7 +528,6 @@ namespace EthernetTool
             }
             adapterInfos.Clear();
             adapterInfos = AdaptersHelper.GetAdapters();
-            string hostname = Dns.GetHostName(); ;
             ManagementClass mc = new ManagementClass("Win32_NetworkAdapterConfiguration");
             ManagementObjectCollection moc = mc.GetInstances();
             var currentIndex = dgv_devices.CurrentRow.Index;
@@ -578,8 +576,8 @@ namespace EthernetTool
                 }
                 if (select == "")
                 {
-                    frmNetCard frmNetCard1 = new frmNetCard();
-                    if (frmNetCard1.ShowDialog() == DialogResult.Cancel)
+                    frmNetCard frmNetCard = new frmNetCard();
+                    if (frmNetCard.ShowDialog() == DialogResult.Cancel)
                     {
                         return;
                     }
@@ -711,7 +709,7 @@ namespace EthernetTool
                     {
                         receiveData = udpClient.Receive(ref ipEndPointReceive);
                         receiveDataHex = DataTypeConversion.ByteToHexStr(receiveData).Replace(" ", "");
-                        serilogWrapper.Information(string.Format("From{0}:{1}--Rcv  {2}", ipEndPointReceive.Address.ToString(), ipEndPointReceive.Port.ToString(), receiveDataHex.ToString()), "DefaultInformation");
+                        serilogWrapper.Information(string.Format("From{0}:{1}--Rcv  {2}", ipEndPointReceive.Address.ToString(), ipEndPointReceive.Port.ToString(), receiveDataHex), "DefaultInformation");
                         switch (receiveData.Length)
                         {
                             case 0X02:
@@ -778,7 +776,7 @@ namespace EthernetTool
                                     if (dtDevice.Select("MacAddr = '" + mac + "' ").Length == 0)
                                     {
                                         version = (int.Parse(receiveDataHex.Substring(30, 2), System.Globalization.NumberStyles.AllowHexSpecifier) + int.Parse(receiveDataHex.Substring(32, 2), System.Globalization.NumberStyles.AllowHexSpecifier) * 256).ToString();
-                                        DeviceName = (DataTypeConversion.ConvertHexToString(receiveDataHex.Substring(38, 32))).ToString().Replace("\0", "");
+                                        DeviceName = DataTypeConversion.ConvertHexToString(receiveDataHex.Substring(38, 32)).Replace("\0", "");
                                         this.Invoke(new EventHandler(delegate
                                         {
                                             if (mac == currentWebPageMac)
@@ -806,7 +804,6 @@ namespace EthernetTool
                             case 319:
                                 this.BeginInvoke(new Action(() =>
                                 {
-                                    ipEndPointReceive.Address.ToString();
                                     ReadParamBuf = DataTypeConversion.subBytes(receiveData, 0, 67);
                                     bool IP_MSB_First = true;
                                     if (Convert.ToString(ReadParamBuf[3], 2).PadLeft(8, '0').Substring(0, 1) == "1")
@@ -861,8 +858,8 @@ namespace EthernetTool
                 sendBuf[2] = CMD;
 
                 byte[] devMacArry = DataTypeConversion.HexStringToByteArray(DevMac);
-                byte[] UserArr = System.Text.Encoding.Default.GetBytes(username);
-                byte[] PwdArr = System.Text.Encoding.Default.GetBytes(pwd);
+                byte[] UserArr = Encoding.Default.GetBytes(username);
+                byte[] PwdArr = Encoding.Default.GetBytes(pwd);
                 for (int i = 0; i < devMacArry.Length; i++)
                 {
                     sendBuf[i + 3] = devMacArry[i];
@@ -876,8 +873,7 @@ namespace EthernetTool
                     sendBuf[i + 15] = PwdArr[i];
                 }
                 sendBuf[sendBuf.Length - 1] = 0x00;
-                byte tmpByte = DataTypeConversion.LRC(sendBuf);
-                sendBuf[sendBuf.Length - 1] = tmpByte;
+                sendBuf[sendBuf.Length - 1] = DataTypeConversion.LRC(sendBuf);
                 byte[] logBuf = (byte[])sendBuf.Clone();
                 Array.Clear(logBuf, 15, 6);
                 serilogWrapper.Information(string.Format("{0}:{1}--send  {2}", ipEndPointAll.Address.ToString(), ipEndPointAll.Port.ToString(), DataTypeConversion.ByteToHexStr(logBuf)), "DefaultInformation");
@@ -904,8 +900,8 @@ namespace EthernetTool
                 sendBuf[2] = CMD;
 
                 byte[] devMacArry = DataTypeConversion.HexStringToByteArray(DevMac);
-                byte[] UserArr = System.Text.Encoding.Default.GetBytes(username);
-                byte[] PwdArr = System.Text.Encoding.Default.GetBytes(pwd);
+                byte[] UserArr = Encoding.Default.GetBytes(username);
+                byte[] PwdArr = Encoding.Default.GetBytes(pwd);
 
                 for (int i = 0; i < devMacArry.Length; i++)
                 {
@@ -921,8 +917,7 @@ namespace EthernetTool
                 }
 
                 buf.CopyTo(sendBuf, 21);
-                byte tmpByte = DataTypeConversion.LRC(sendBuf);
-                sendBuf[sendBuf.Length - 1] = tmpByte;
+                sendBuf[sendBuf.Length - 1] = DataTypeConversion.LRC(sendBuf);
 
                 byte[] logBuf = (byte[])sendBuf.Clone();
                 Array.Clear(logBuf, 15, 6);
@@ -1052,8 +1047,8 @@ namespace EthernetTool
                                 Mac = mac
                             };
                             var sendJson = JSON_Flag + JsonConvert.SerializeObject(command) + JSON_Flag;
-                            var receiveData1 = await udpSocketDeviceManager.SendWaitRecv(Encoding.UTF8.GetBytes(sendJson), TimeSpan.FromSeconds(1));
-                            QueryACKCmd result = JsonConvert.DeserializeObject<QueryACKCmd>(Encoding.UTF8.GetString(receiveData1, 0, receiveData1.Length).Replace(JSON_Flag, ""));
+                            var receiveData = await udpSocketDeviceManager.SendWaitRecv(Encoding.UTF8.GetBytes(sendJson), TimeSpan.FromSeconds(1));
+                            QueryACKCmd result = JsonConvert.DeserializeObject<QueryACKCmd>(Encoding.UTF8.GetString(receiveData, 0, receiveData.Length).Replace(JSON_Flag, ""));
                             if (result.Err == 0)
                             {
                                 if (result.Cmd.IpType == "DHCP")
@@ -1104,7 +1099,7 @@ namespace EthernetTool
 
 
                 }
-                if (e.Button == System.Windows.Forms.MouseButtons.Right && e.RowIndex >= 0)
+                if (e.Button == MouseButtons.Right && e.RowIndex >= 0)
                 {
                     dgv_devices.ClearSelection();
                     dgv_devices.Rows[e.RowIndex].Selected = true;
@@ -1150,9 +1145,9 @@ namespace EthernetTool
                             if (receiveDataHex.Substring(4, 2) == "05" && count4B == 0)
                             {
                                 string mac = dgv_devices.Rows[dgv_devices.CurrentRow.Index].Cells["MacAddr"].Value.ToString();
-                                var receiveData1 = await udpSocketDeviceManager.SendWaitRecv(SendFormat(mac, 0x04, username, pwd), TimeSpan.FromSeconds(1));
-                                var receiveDataHex1 = DataTypeConversion.ByteToHexStr(receiveData1).Replace(" ", "");
-                                ReceiveData(receiveDataHex1, receiveData1);
+                                var saveReceiveData = await udpSocketDeviceManager.SendWaitRecv(SendFormat(mac, 0x04, username, pwd), TimeSpan.FromSeconds(1));
+                                var saveReceiveDataHex = DataTypeConversion.ByteToHexStr(saveReceiveData).Replace(" ", "");
+                                ReceiveData(saveReceiveDataHex, saveReceiveData);
                             }
                             if (receiveDataHex.Substring(4, 2) == "04")
                             {
@@ -1253,8 +1248,8 @@ namespace EthernetTool
                             Mac = mac
                         };
                         var sendJson = JSON_Flag + JsonConvert.SerializeObject(command) + JSON_Flag;
-                        var receiveData1 = await udpSocketDeviceManager.SendWaitRecv(Encoding.UTF8.GetBytes(sendJson), TimeSpan.FromSeconds(1));
-                        ACKCmd result = JsonConvert.DeserializeObject<ACKCmd>(Encoding.UTF8.GetString(receiveData1, 0, receiveData1.Length).Replace(JSON_Flag, ""));
+                        var receiveData = await udpSocketDeviceManager.SendWaitRecv(Encoding.UTF8.GetBytes(sendJson), TimeSpan.FromSeconds(1));
+                        ACKCmd result = JsonConvert.DeserializeObject<ACKCmd>(Encoding.UTF8.GetString(receiveData, 0, receiveData.Length).Replace(JSON_Flag, ""));
                         switch (result.Err)
                         {
                             case 0:
@@ -1354,8 +1349,8 @@ namespace EthernetTool
                             Mac = mac
                         };
                         var sendJson = JSON_Flag + JsonConvert.SerializeObject(command) + JSON_Flag;
-                        var receiveData1 = await udpSocketDeviceManager.SendWaitRecv(Encoding.UTF8.GetBytes(sendJson), TimeSpan.FromSeconds(1));
-                        ACKCmd result = JsonConvert.DeserializeObject<ACKCmd>(Encoding.UTF8.GetString(receiveData1, 0, receiveData1.Length).Replace(JSON_Flag, ""));
+                        var receiveData = await udpSocketDeviceManager.SendWaitRecv(Encoding.UTF8.GetBytes(sendJson), TimeSpan.FromSeconds(1));
+                        ACKCmd result = JsonConvert.DeserializeObject<ACKCmd>(Encoding.UTF8.GetString(receiveData, 0, receiveData.Length).Replace(JSON_Flag, ""));
                         switch (result.Err)
                         {
                             case 0:
@@ -1427,7 +1422,7 @@ namespace EthernetTool
                 await broadcastManager.StartSearch(cancelToken.Token, AddSearchedDevice, $"{KeyWords}:{BroadcastPort}", LocalPort, 0);
 
                 // 广播udp协议
-                var cancelToken1 = new CancellationTokenSource(TimeSpan.FromMilliseconds(2000));
+                var jsonCancelToken = new CancellationTokenSource(TimeSpan.FromMilliseconds(2000));
                 var protocolParse = new SearchCmd()
                 {
                     Ver = "1.0",
@@ -1435,7 +1430,7 @@ namespace EthernetTool
                     DevType = "ETH"
                 };
                 var broadcastJson = JSON_Flag + JsonConvert.SerializeObject(protocolParse) + JSON_Flag;
-                await broadcastManager.StartSearch(cancelToken1.Token, AddSearchedDevice, broadcastJson, LocalPort, 1);
+                await broadcastManager.StartSearch(jsonCancelToken.Token, AddSearchedDevice, broadcastJson, LocalPort, 1);
                 btn_search.Enabled = grpBasicSet.Enabled = dgv_devices.Enabled = true;
 
             }
@@ -1476,11 +1471,11 @@ namespace EthernetTool
                                 SearchedDevices.Remove(discoveredDevice);
                                 SearchedDevices.Add(device);
                                 var dr = dtDevice.Select("MacAddr = '" + device.MAC?.Replace("'", "''") + "' and deviceIP = '" + device.IP?.Replace("'", "''") + "'");
-                                dr[0]["DeviceName"] = device.DevName.ToString();
-                                dr[0]["Version"] = device.ETHVersion.ToString();
-                                dr[0]["User_Web_Addr"] = device.User_Web_Addr.ToString();
-                                dr[0]["User_Para_Addr"] = device.User_Para_Addr.ToString();
-                                dr[0]["Flag"] = device.Flag.ToString();
+                                dr[0]["DeviceName"] = device.DevName;
+                                dr[0]["Version"] = device.ETHVersion;
+                                dr[0]["User_Web_Addr"] = device.User_Web_Addr;
+                                dr[0]["User_Para_Addr"] = device.User_Para_Addr;
+                                dr[0]["Flag"] = device.Flag;
                             }
                         }));
                         Trace.WriteLine(DateTime.Now.ToString());
@@ -1623,13 +1618,13 @@ namespace EthernetTool
                                 Mac = mac
                             };
                             var sendJson = JSON_Flag + JsonConvert.SerializeObject(command) + JSON_Flag;
-                            var receiveData1 = await udpSocketDeviceManager.SendWaitRecv(Encoding.UTF8.GetBytes(sendJson), TimeSpan.FromSeconds(1));
-                            ACKCmd result = JsonConvert.DeserializeObject<ACKCmd>(Encoding.UTF8.GetString(receiveData1, 0, receiveData1.Length).Replace(JSON_Flag, ""));
+                            var receiveData = await udpSocketDeviceManager.SendWaitRecv(Encoding.UTF8.GetBytes(sendJson), TimeSpan.FromSeconds(1));
+                            ACKCmd result = JsonConvert.DeserializeObject<ACKCmd>(Encoding.UTF8.GetString(receiveData, 0, receiveData.Length).Replace(JSON_Flag, ""));
 
                             switch (result.Err)
                             {
                                 case 0:
-                                    var command1 = new CommonCmd()
+                                    var resetCommand = new CommonCmd()
                                     {
                                         Ver = "1.0",
                                         Msg = "CONTROL",
@@ -1639,10 +1634,10 @@ namespace EthernetTool
                                         Pwd = pwd,
                                         Mac = mac
                                     };
-                                    var sendJson1 = JSON_Flag + JsonConvert.SerializeObject(command1) + JSON_Flag;
-                                    var receiveData11 = await udpSocketDeviceManager.SendWaitRecv(Encoding.UTF8.GetBytes(sendJson1), TimeSpan.FromSeconds(1));
-                                    ACKCmd result1 = JsonConvert.DeserializeObject<ACKCmd>(Encoding.UTF8.GetString(receiveData11, 0, receiveData11.Length).Replace(JSON_Flag, ""));
-                                    switch (result1.Err)
+                                    var resetJson = JSON_Flag + JsonConvert.SerializeObject(resetCommand) + JSON_Flag;
+                                    var resetReceiveData = await udpSocketDeviceManager.SendWaitRecv(Encoding.UTF8.GetBytes(resetJson), TimeSpan.FromSeconds(1));
+                                    ACKCmd resetResult = JsonConvert.DeserializeObject<ACKCmd>(Encoding.UTF8.GetString(resetReceiveData, 0, resetReceiveData.Length).Replace(JSON_Flag, ""));
+                                    switch (resetResult.Err)
                                     {
                                         case 0:
                                             break;
