@@ -39,7 +39,7 @@ namespace EthernetTool.Communication
                                                        LocalPort,
                                                        searchPro,
                                                        token,
-                                                       (ProtocolFlag),
+                                                       ProtocolFlag,
                                                        CreateDiscoveredFunc(func));
                     broadcastClasses.Add(broadcast);
                 }
@@ -174,18 +174,18 @@ namespace EthernetTool.Communication
                             EndPoint remote = new IPEndPoint(IPAddress.Any, 1901);
                             var length = socket.ReceiveFrom(buffer, ref remote);
                             var resultBuf = buffer.AsSpan().Slice(0, length);
-                            string s2 = DataTypeConversion.ByteToHexStr(resultBuf.ToArray()).Replace(" ", "");
+                            string hex = DataTypeConversion.ByteToHexStr(resultBuf.ToArray()).Replace(" ", "");
 
                             DiscoveredDevice discovered = new DiscoveredDevice();
                             if (length == 36)
                             {
-                                MainForm.serilogWrapper.Debug($"recv broadcast[{adapterName}] {length} {Environment.NewLine}" + s2, "DefaultDebug");
-                                if (s2.Substring(0, 2) == "FF" && s2.Substring(2, 2) == "24" && s2.Substring(4, 2) == "01")
+                                MainForm.serilogWrapper.Debug($"recv broadcast[{adapterName}] {length} {Environment.NewLine}" + hex, "DefaultDebug");
+                                if (hex.Substring(0, 2) == "FF" && hex.Substring(2, 2) == "24" && hex.Substring(4, 2) == "01")
                                 {
-                                    discovered.IP = int.Parse(s2.Substring(10, 2), NumberStyles.HexNumber) + "." + int.Parse(s2.Substring(12, 2), NumberStyles.HexNumber) + "." + int.Parse(s2.Substring(14, 2), NumberStyles.HexNumber) + "." + int.Parse(s2.Substring(16, 2), NumberStyles.HexNumber);
-                                    discovered.MAC = s2.Substring(18, 2) + " " + s2.Substring(20, 2) + " " + s2.Substring(22, 2) + " " + s2.Substring(24, 2) + " " + s2.Substring(26, 2) + " " + s2.Substring(28, 2);
-                                    discovered.ETHVersion = (int.Parse(s2.Substring(30, 2), NumberStyles.HexNumber) + int.Parse(s2.Substring(32, 2), NumberStyles.HexNumber) * 256) + "";
-                                    discovered.DevName = DataTypeConversion.ConvertHexToString(s2.Substring(38, 32), null).Replace("\0", "");
+                                    discovered.IP = int.Parse(hex.Substring(10, 2), NumberStyles.HexNumber) + "." + int.Parse(hex.Substring(12, 2), NumberStyles.HexNumber) + "." + int.Parse(hex.Substring(14, 2), NumberStyles.HexNumber) + "." + int.Parse(hex.Substring(16, 2), NumberStyles.HexNumber);
+                                    discovered.MAC = hex.Substring(18, 2) + " " + hex.Substring(20, 2) + " " + hex.Substring(22, 2) + " " + hex.Substring(24, 2) + " " + hex.Substring(26, 2) + " " + hex.Substring(28, 2);
+                                    discovered.ETHVersion = (int.Parse(hex.Substring(30, 2), NumberStyles.HexNumber) + int.Parse(hex.Substring(32, 2), NumberStyles.HexNumber) * 256) + "";
+                                    discovered.DevName = DataTypeConversion.ConvertHexToString(hex.Substring(38, 32), null).Replace("\0", "");
                                     discovered.ProtolFlag = 0;
                                     discovered.LocalIP = LocalIp;
                                     discovered.LocalPort = LocalPort;

@@ -46,7 +46,7 @@ namespace EthernetTool.Communication
                     var waitTCS = new TaskCompletionSource<byte[]>(); // target port must be the same as the send  
                     if (!timeout.Equals(TimeSpan.Zero))
                     {
-                        var cancellationTokenSource = new System.Threading.CancellationTokenSource(timeout);
+                        var cancellationTokenSource = new CancellationTokenSource(timeout);
                         var cancellationToken = cancellationTokenSource.Token;
                         cancellationToken.Register(tcs => ((TaskCompletionSource<byte[]>)tcs).TrySetCanceled(), waitTCS);
                         waitTCS.Task.ContinueWith(t => cancellationTokenSource.Dispose());
@@ -84,7 +84,7 @@ namespace EthernetTool.Communication
                     if (e.Recv.Length < 3)
                         return;
 
-                    waitTCS.TrySetResult(e.Recv.AsSpan().Slice(0).ToArray());
+                    waitTCS.TrySetResult(e.Recv.AsSpan().ToArray());
                     MainForm.serilogWrapper.Verbose($"UDP:Recv [{DataTypeConversion.ByteToHexStr(e.Recv)}]", "DefaultVerbose");
                 };
                 Connector.OnReceived += onReceived;
@@ -163,12 +163,12 @@ namespace EthernetTool.Communication
             }
         }
 
-        public void Send(byte[] send, int bufIndex, int bugLength)
+        public void Send(byte[] send, int bufIndex, int bufLength)
         {
             if (ip.Equals(IPAddress.Broadcast))
                 socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
 
-            socket.SendTo(send, bufIndex, bugLength, SocketFlags.None, new IPEndPoint(ip, remoteport));
+            socket.SendTo(send, bufIndex, bufLength, SocketFlags.None, new IPEndPoint(ip, remoteport));
             MainForm.serilogWrapper.Information("TX:" + ByteArrayUtil.ToHexString(send, 0, send.Length),
                 "DefaultInformation");
         }

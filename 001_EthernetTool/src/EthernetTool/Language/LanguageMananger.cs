@@ -235,16 +235,16 @@ namespace EthernetTool.Language
         public string AllLangFun(string str)
         {
             string returnStr = "";
-            languageMap intemp = languageMaps.Find(tx => tx.LanguageName == str);
-            if (intemp != null)
+            languageMap map = languageMaps.Find(tx => tx.LanguageName == str);
+            if (map != null)
             {
                 if (MainForm.zhFlag == false)
                 {
-                    returnStr = intemp.EnName;
+                    returnStr = map.EnName;
                 }
                 else
                 {
-                    returnStr = intemp.ZhName;
+                    returnStr = map.ZhName;
                 }
             }
             return returnStr;

@@ -66,20 +66,20 @@ namespace CyroTo.Utils
             ReadOnlySpan<char> hex = mac.AsSpan();
             using (var memoryOwner = MemoryPool<char>.Shared.Rent(hex.Length))
             {
-                int quit = 0;
+                int count = 0;
                 for (int i = 0; i < hex.Length; i++)
                 {
                     if ((hex[i] <= '9' && hex[i] >= '0')
                         || (hex[i] <= 'F' && hex[i] >= 'A')
                         || (hex[i] >= 'a' && hex[i] <= 'f'))
                     {
-                        memoryOwner.Memory.Span[quit++] = hex[i];
+                        memoryOwner.Memory.Span[count++] = hex[i];
                     }
                 }
 
-                if (quit == 6 * 2)
+                if (count == 6 * 2)
                 {
-                    var slice = memoryOwner.Memory.Slice(0, quit);
+                    var slice = memoryOwner.Memory.Slice(0, count);
                     output = new string(slice.ToArray());
                     return true;
                 }

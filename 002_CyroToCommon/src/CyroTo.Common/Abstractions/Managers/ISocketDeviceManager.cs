@@ -6,7 +6,7 @@ namespace CyroTo.Abstractions
 {
     public interface ISocketDeviceManager
     {
-        Task<byte[]> SendWaitRecv(byte[] buf, int bufIndex, int bugLength, string devId, TimeSpan timeout);
+        Task<byte[]> SendWaitRecv(byte[] buf, int bufIndex, int bufLength, string devId, TimeSpan timeout);
 
         void AddNewConnector(DiscoveredDevice device);
     }

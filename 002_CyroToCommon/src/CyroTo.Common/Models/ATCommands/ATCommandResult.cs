@@ -128,7 +128,6 @@ namespace CyroTo.Models.ATCommands
 
                     // Query result
                     List<string> queryResults = new List<string>();
-                    int oldIndex = 0;
 
                     while (true)
                     {
@@ -138,10 +137,10 @@ namespace CyroTo.Models.ATCommands
                             break;
                         }
 
-                        string qr = rArgs.Slice(oldIndex, oldIndex + tmpIndex).ToString();
+                        string qr = rArgs.Slice(0, tmpIndex).ToString();
                         queryResults.Add(qr);
 
-                        rArgs = rArgs.Slice(oldIndex + tmpIndex + 1);
+                        rArgs = rArgs.Slice(tmpIndex + 1);
                     }
 
                     queryResults.Add(rArgs.ToString());
