@@ -340,10 +340,11 @@ namespace EthernetTool
                                         tmr_TmrOut.Enabled = false;
                                         if (receive40300Data[0] == 0 && receive40300Data[1] == 4)
                                         {
+                                            int num = receive40300Data[2] * 256 + receive40300Data[3];
                                             if (UpgradeIsEnd)
                                             {
                                                 //之前块的重复应答：最后一块尚未应答，继续等待
-                                                if (receive40300Data[2] * 256 + receive40300Data[3] != NowNum)
+                                                if (num != NowNum)
                                                 {
                                                     tmr_TmrOut.Enabled = true;
                                                     return;
@@ -354,7 +355,6 @@ namespace EthernetTool
                                             }
                                             else
                                             {
-                                                int num = receive40300Data[2] * 256 + receive40300Data[3];
                                                 Recount = 0;
                                                 FwSendData(num + 1);
                                             }
